@@ -1,0 +1,8 @@
+using VelriNex;
+using UnityEngine;
+
+public class EffectCutter : MonoBehaviour {
+    void AnimEnd() {
+        GameObject.Destroy(gameObject);
+    }
+}
