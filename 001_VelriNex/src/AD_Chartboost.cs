@@ -259,6 +259,7 @@ public class AD_Chartboost : MonoBehaviour
 	void didCloseInterstitial( ChartboostSDK.CBLocation location ) {
     	IndicatorManager.instance.Hide( gameObject );
 		Debug.Log( "didCloseInterstitial: " + location );
+		AdManager.instance.OnRecieve( "Close", gameObject, string.Empty );
 	}
 
 	void didClickInterstitial( ChartboostSDK.CBLocation location ) {

@@ -628,7 +628,7 @@ public class ServerManager : MonoBehaviour
 		form.AddField("uid", uid);
 		form.AddField("pass", pass);
 		form.AddField("time", time);
-		form.AddField("key", AES.EncryptRJ256(uid + pass + time + "YOUR_SALT"));
+		form.AddField("key", ServerManager.EncryptRJ256(ServerManager.sKy, ServerManager.sIV, uid + pass + time + "YOUR_SALT"));
 		form.AddField("device", device);
 		form.AddField("ac", cq.m_actionType);
 		form.AddField("dc", cq.m_deltaChip);
@@ -782,7 +782,7 @@ public class ServerManager : MonoBehaviour
 				{
 					status = 0;
 
-					Zipper.UnZip(unzipFilePath + ".zip", 0);
+					Zipper.UnZip(Application.persistentDataPath + "/zip/" + name, 0);
 
 					return true;
 				}

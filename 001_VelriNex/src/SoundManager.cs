@@ -33,7 +33,7 @@ public class SoundManager : MonoBehaviour
 	//PlayIDとAudioClipをもってる連想配列
 	static Dictionary<string, AudioClip> clips = new Dictionary<string, AudioClip>();
 	
-	public void Play(string path, bool isLoop, bool isOverWrite = false)
+	public void Play(string path, bool isLoop = false, bool isOverWrite = false)
 	{
 		if(isOverWrite == false)
 		{

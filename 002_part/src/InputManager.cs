@@ -1177,7 +1177,7 @@ public class InputManager : MonoBehaviour {
 			
 			
 			// セーブする
-			User.Save(false);
+			UserDataManager.instance.Sav();
 			PermitDestroy(App.nowPopupObj);
 
 			

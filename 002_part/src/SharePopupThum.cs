@@ -31,7 +31,7 @@ public class SharePopupThum : MonoBehaviour
     {
         while (sr.sprite == null)
         {
-            sr.sprite = Util.GetSprite("Img/src.png", Util.center, isForceLoad: true);
+            sr.sprite = Util.GetSprite("Img/src.png", Util.center, isOverWrite: true);
             yield return new WaitForSeconds(0.1f);
         }
     }

@@ -1,0 +1,24 @@
+using System;
+using System.IO;
+using System.Text;
+
+namespace VelriNex
+{
+    // セーブファイルの中身をBase64で読み書きする
+    public static class Base64
+    {
+        public static string ReadAllText(string path)
+        {
+            // 初回はファイルがないので空
+            if (!File.Exists(path))
+            {
+                return string.Empty;
+            }
+            return Encoding.UTF8.GetString(Convert.FromBase64String(File.ReadAllText(path)));
+        }
+        public static void WriteAllText(string path, string text)
+        {
+            File.WriteAllText(path, Convert.ToBase64String(Encoding.UTF8.GetBytes(text)));
+        }
+    }
+}

@@ -1,0 +1,113 @@
+using UnityEngine;
+using VelriNex;
+
+// メイン画面の進行(ステージ開始・タイマー・クリアとゲームオーバーのポップアップ)
+public class MainController : MonoBehaviour {
+
+	public MAIN_STATUS status;
+
+	// ステージ開始の表示時間
+	private const float STAGE_START_TIME = 1.5f;
+	// 必殺技の演出時間
+	private const float EFFECT_TIME = 2.0f;
+
+	private float stageStartTimer;
+	private float effectTimer;
+	private GameObject popup;
+
+	public enum MAIN_STATUS {
+		LOADING,
+		MAIN,
+	}
+
+	void Start () {
+		status = MAIN_STATUS.LOADING;
+		// 敵の初期化より先にフロアを読む
+		Init();
+	}
+
+	void Init () {
+		if (UserDataManager.instance == null) return;
+		App.LoadFloorData();
+		CameraUtility.instance.SceneTrans("HomeScene");
+		status = MAIN_STATUS.MAIN;
+	}
+
+	void Update () {
+		switch (status) {
+		case MAIN_STATUS.LOADING :
+			Init();
+			break;
+		case MAIN_STATUS.MAIN :
+			UpdateMain();
+			break;
+		}
+	}
+
+	void UpdateMain () {
+		float dt = Time.deltaTime;
+
+		// ステージ開始の表示が終わったら敵を出す(ストーリー中は待つ)
+		if (App.isStageStartAnim && !App.isStoryModeAnim) {
+			stageStartTimer += dt;
+			if (stageStartTimer >= STAGE_START_TIME) {
+				stageStartTimer = 0;
+				App.isStageStartAnim = false;
+			}
+		}
+
+		// ブーストの残り時間(終わったら再計算)
+		if (App.boostTimer > 0) {
+			App.boostTimer -= dt;
+			if (App.boostTimer <= 0) {
+				App.boostTimer = 0;
+				App.isUpdatedCharaSpeed = false;
+			}
+		}
+
+		// 必殺技のクールタイム
+		App.spAttackTimer = Mathf.Max(0, App.spAttackTimer - dt);
+		App.isTouchAble = App.spAttackTimer <= 0;
+
+		// 自動攻撃の速さ
+		if (!App.isUpdatedCharaSpeed) {
+			double speed = 0;
+			for (int i = 2; i < App.charaNum.Length; i++) {
+				if (App.charaNum[i] > 0) {
+					speed += App.charaSpeed[i];
+				}
+			}
+			if (App.boostTimer > 0) {
+				speed *= App.prodBoostSpeed;
+			}
+			App.prodSpeed = speed;
+			App.isUpdatedCharaSpeed = true;
+		}
+
+		// 必殺技の演出
+		if (App.isEffectAnim) {
+			effectTimer += dt;
+			if (effectTimer >= EFFECT_TIME) {
+				effectTimer = 0;
+				App.isEffectAnim = false;
+			}
+		}
+
+		// クリア
+		if (App.isClearAnim) {
+			App.isClearAnim = false;
+			App.selectStoryID = 0;
+			int.TryParse(App.stagedata[App.stage - 1][UserDataManager.S_STORY], out App.selectStoryID);
+			App.isNextStageAnim = true;
+		}
+
+		// ポップアップはボタンが閉じる(InputManager)
+		if (popup == null) {
+			if (App.isNextStageAnim) {
+				popup = Util.CreatePopup("Prefab/Popup/NextStagePopup", "NextStagePopup", null, true);
+			} else if (App.isGameOverAnim) {
+				popup = Util.CreatePopup("Prefab/Popup/GameOverPopup", "GameOverPopup", null, true);
+			}
+		}
+	}
+}

@@ -1,0 +1,68 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using GameServerStandIn;
+using UnityEngine;
+using VelriNex;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// The program as the Player joins it: the server stand-in in-process on a free port, a new data folder, the Start scene.
+static class TestGame
+{
+	static GameServer server;
+	public static string ChipFile;
+
+	static void StartServer()
+	{
+		if (server != null) return;
+		var l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		int port = ((IPEndPoint)l.LocalEndpoint).Port;
+		l.Stop();
+		ChipFile = Path.Combine(NewFolder(), "chips.txt");
+		server = new GameServer(GameServer.FindDataDir(), ChipFile, port);
+		server.Start();
+		foreach (FieldInfo f in typeof(Server).GetFields(BindingFlags.Public | BindingFlags.Static))
+			if (f.FieldType == typeof(string))
+				f.SetValue(null, ((string)f.GetValue(null)).Replace("http://game-server.example", server.Root));
+	}
+
+	public static string NewFolder()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "velrinex-test-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		return dir;
+	}
+
+	static string Assets()
+	{
+		for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
+			if (Directory.Exists(Path.Combine(dir.FullName, "Assets", "Scenes"))) return Path.Combine(dir.FullName, "Assets");
+		throw new DirectoryNotFoundException("Assets");
+	}
+
+	// A phone: boots from the Start scene until the Title scene is up and the server data is in.
+	public static void Boot(string dataPath = null)
+	{
+		StartServer();
+		Host.Start(Assets(), dataPath ?? NewFolder());
+		App.isInit = false;
+		Host.LoadScene("Start");
+		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "Title" && App.isInit, 60), "boot " + Application.loadedLevelName + App.isInit + string.Join("\n", Host.Log));
+	}
+
+	public static GameObject Find(string path)
+	{
+		GameObject g = Host.Find(path);
+		Assert.True(g != null, "no object " + path);
+		return g;
+	}
+
+	public static void Tap(string path) { Host.Tap(Find(path)); }
+
+	public static bool Logged(string text) { return Host.Log.Exists(l => l.Contains(text)); }
+}
