@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using GameServerStandIn;
 using UnityEngine;
 using VelriNex;
@@ -38,11 +39,10 @@ static class TestGame
 		return dir;
 	}
 
-	static string Assets()
+	// the repository's Assets/, beside this file's folder
+	static string Assets([CallerFilePath] string self = "")
 	{
-		for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
-			if (Directory.Exists(Path.Combine(dir.FullName, "Assets", "Scenes"))) return Path.Combine(dir.FullName, "Assets");
-		throw new DirectoryNotFoundException("Assets");
+		return Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(self)), "Assets");
 	}
 
 	// A phone: boots from the Start scene until the Title scene is up and the server data is in.
