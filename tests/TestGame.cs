@@ -55,6 +55,15 @@ static class TestGame
 		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "Title" && App.isInit, 60), "boot " + Application.loadedLevelName + App.isInit + string.Join("\n", Host.Log));
 	}
 
+	// Boot, then the title tap into the Main scene, until the save is loaded and the first floor is up.
+	public static void ToMain(string dataPath = null)
+	{
+		Boot(dataPath);
+		Host.Run(1);
+		Tap("Bt_Bg");
+		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "Main" && UserDataManager.instance != null && !App.isStageStartAnim, 30), "main " + Application.loadedLevelName + App.isStageStartAnim + string.Join("\n", Host.Log));
+	}
+
 	public static GameObject Find(string path)
 	{
 		GameObject g = Host.Find(path);
