@@ -1,3 +1,7 @@
+using System;
+using System.Globalization;
+using System.IO;
+using GameServerStandIn;
 using UnityEngine;
 using VelriNex;
 using Xunit;
@@ -13,5 +17,123 @@ public class FrameworkTests
 		Assert.True(AD_AdMob.ins.isInited && AD_AMoAdManager.ins.isInited);
 		Assert.NotNull(DialogManager.instance);
 		Assert.Equal("Title", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void J02_ServerDataBindsSettingsLoadsTablesAndLogsIn()
+	{
+		App.item = App.chara = App.stagedata = null;
+		App.num = null;
+		App.simplePopup = null;
+		User.languageDir = "";
+		App.UpdateLang("norma_text", "");
+		TestGame.Boot();
+		Assert.True(File.Exists(Application.persistentDataPath + "/share_icon.png"));
+		Assert.Equal("30", Server.GetBind("start_chip"));
+		Assert.Equal("jp", User.languageDir);
+		Assert.Equal("クリアまで:{0}/{1}", App.GetLang("norma_text"));
+		Assert.Equal(1.1f, App.num["tap_damage_growth"]);
+		Assert.Equal("2F", App.stagedata[1][1]);
+		Assert.NotEmpty(App.item);
+		Assert.NotEmpty(App.chara);
+		Assert.Equal("ようこそ", App.simplePopup["welcome"][1]);
+		Assert.True(TestGame.Logged("login|30|0|"));
+		Assert.Equal(30, User.chip);
+	}
+
+	// 取得が終わるまで回す
+	static void Fetch(string url, string name, string type, int split = 0)
+	{
+		Assert.True(ServerManager.instance.Download(url, name, type, 0, split));
+		Host.RunUntil(() => ServerManager.instance.status != 1, 5);
+	}
+
+	[Fact]
+	public void J04_DownloadFetchesFilesOnceAndUnzips()
+	{
+		TestGame.Boot();
+		ServerManager sm = ServerManager.instance;
+		string dl = Server.AMS_DOWNLOAD, zip = Server.APP_ROOT + "/sample.zip";
+		string my = Application.persistentDataPath + "/", data = GameServer.FindDataDir() + "/";
+		Assert.True(sm.Download(dl, "in_game_const.txt", "txt", 0));
+		Assert.False(sm.Download(dl, "bakumatsushoot.txt", "conf", 0));
+		Host.Run(0.2f);
+		Assert.Equal(File.ReadAllText(data + "in_game_const.txt"), File.ReadAllText(my + "in_game_const.txt"));
+		// 手元にあれば取り直さない、conf は毎回取る
+		File.WriteAllText(my + "in_game_const.txt", "old");
+		File.WriteAllText(my + "bakumatsushoot.txt", "old");
+		Fetch(dl, "in_game_const.txt", "txt");
+		Fetch(dl, "bakumatsushoot.txt", "conf");
+		Fetch(dl, "Img/share_icon.png", "png");
+		Fetch(dl, "none.txt", "txt");
+		Assert.Equal("old", File.ReadAllText(my + "in_game_const.txt"));
+		Assert.Equal(File.ReadAllBytes(data + "bakumatsushoot.txt"), File.ReadAllBytes(my + "bakumatsushoot.txt"));
+		Assert.Equal(File.ReadAllBytes(data + "Img/share_icon.png"), File.ReadAllBytes(my + "Img/share_icon.png"));
+		Assert.False(File.Exists(my + "none.txt"));
+		Assert.True(TestGame.Logged("Failed : "));
+		// 分割 zip は部品ごとに一度だけ
+		Fetch(zip, "sample.zip", "zip", 1);
+		Fetch(zip, "sample.zip", "zip", 2);
+		Assert.Equal(File.ReadAllBytes(data + "sample.zip_2.downloadfile"), File.ReadAllBytes(my + "zip/sample.zip_2.downloadfile"));
+		Assert.True(sm.Download(zip, "sample.zip", "zip", 0, 1));
+		Assert.Equal(0, sm.status);
+		// 丸ごとの zip は展開する、手元の zip からも
+		Fetch(dl, "sample.zip", "zip");
+		Assert.Equal("hello", File.ReadAllText(my + "sample/hello.txt"));
+		Directory.Delete(my + "sample", true);
+		Assert.True(sm.Download(dl, "sample.zip", "zip", 0));
+		Assert.Equal(0, sm.status);
+		Assert.True(File.Exists(my + "sample/hello.txt"));
+	}
+
+	[Fact]
+	public void J05_ServerTimeSetsResumeTimersAndTellsTheCallback()
+	{
+		TestGame.Boot();
+		ServerManager sm = ServerManager.instance;
+		App.resumeTimer = 5;
+		bool? told = null;
+		sm.StartCoroutine(sm.GetNowTime(r => told = r));
+		Host.Run(0.2f);
+		Assert.True(told);
+		Assert.Equal(5, App.oldResumeTimer);
+		Assert.InRange(DateTimeOffset.UtcNow.ToUnixTimeSeconds() - App.resumeTimer, 0, 5);
+		sm.StartCoroutine(sm.GetNowTimeFormat());
+		Host.Run(0.2f);
+		Assert.InRange((DateTime.Now - DateTime.ParseExact(sm.time, "yyyy/MM/dd HH:mm:ss", CultureInfo.InvariantCulture)).TotalSeconds, 0, 5);
+		// 数字でない返事
+		string t = Server.AMS_TIME;
+		Server.AMS_TIME = Server.APP_ROOT + "/in_game_const.txt";
+		try {
+			sm.StartCoroutine(sm.GetNowTime(r => told = r));
+			Host.Run(0.2f);
+		} finally {
+			Server.AMS_TIME = t;
+		}
+		Assert.False(told);
+	}
+
+	[Fact]
+	public void J22_AdvertisingIdIsReadTrackedAndSentWithChipCalls()
+	{
+		TestGame.Boot();
+		string id = File.ReadAllText(Application.persistentDataPath + "/advertising_id.txt").Trim();
+		Assert.Equal(id, IDManager.instance.trackingID);
+		Assert.True(TestGame.Logged("tracking|30|0|"));
+		using (var rec = new ServerTests.Recorder("x|30|0|1")) {
+			ServerManager.instance.ChipAPI("x", 0, null);
+			Host.Run(0.2f);
+			Assert.Contains("tracking_id=" + id, rec.Forms[0]);
+		}
+	}
+
+	[Fact]
+	public void J23_MemoryWarningCollectsAndUnloads()
+	{
+		TestGame.Boot();
+		Sprite s = Resources.Load<Sprite>("Img/none");
+		Host.Send("MemoryManager", "DidReceiveMemoryWarning", "memory low");
+		Assert.True(TestGame.Logged("memory low"));
+		Assert.NotSame(s, Resources.Load<Sprite>("Img/none"));
 	}
 }

@@ -729,8 +729,6 @@ public class ServerManager : MonoBehaviour
 
 			isServerInited = true; //接続時の処理が終わったところ
 			isChipLock = false; //処理終わり
-
-			cq.m_callback = null;
 		}
 	}
 

@@ -58,11 +58,14 @@ namespace ChartboostSDK
 		// The reward each location pays, as set on the network's dashboard.
 		static readonly Dictionary<string, int> rewards = new Dictionary<string, int> { { "reward", 10 } };
 		static bool inited;
+		static Action<bool> told;
 
+		// a new engine's listener (a restarted app) is told again
 		static void Use()
 		{
-			if (inited) return;
 			inited = true;
+			if (didInitialize == told) return;
+			told = didInitialize;
 			Debug.Log("Chartboost: initialized");
 			if (didInitialize != null) didInitialize(true);
 		}

@@ -1,0 +1,263 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using VelriNex;
+using Xunit;
+
+// J13-J17: 課金、インジケーター、スプライト、レビュー、シェア
+public class ServiceTests
+{
+	const string DLG = "ManagerManager/DialogManager/Dialog/";
+
+	// 開いているダイアログの文(なければnull)
+	internal static string Dialog()
+	{
+		GameObject m = GameObject.Find(DLG + "Message");
+		return m == null ? null : m.GetComponent<TextMesh>().text;
+	}
+
+	internal static void Answer(string bt) { TestGame.Tap(DLG + bt); }
+
+	// 前のテストが残した静的な状態を起動したてのアプリに戻す
+	internal static void Fresh()
+	{
+		typeof(App).TypeInitializer.Invoke(null, null);
+	}
+
+	internal static void NewGame(string data = null)
+	{
+		Fresh();
+		TestGame.ToMain(data);
+	}
+
+	// チュートリアル後の本編でショップのボタンを押す
+	static void Shop(string button)
+	{
+		NewGame();
+		App.isTutorial[0] = true;
+		TestGame.Tap("Footer/bt_shop");
+		TestGame.Tap("ShopCanvas/ShopContents/" + button);
+	}
+
+	static void BootAll()
+	{
+		TestGame.Boot();
+		Assert.True(Host.RunUntil(() => InAppBillingManager.instance != null && InAppBillingManager.instance.skuID.Length == 3, 10));
+	}
+
+	[Fact]
+	public void J13_IABPopupBuyFailsOnTheUnpaidStore()
+	{
+		Shop("Sale");
+		Assert.Equal(new[] { 100, 550, 1200 }, InAppBillingManager.instance.getChip);
+		GameObject ind = IndicatorManager.instance.indicator;
+		int chip = User.chip;
+		TestGame.Tap("IABPopup/AnimRoot/Btn_IAB_2");
+		// 依頼の一覧(Hideが書き出す)に課金の依頼があり、失敗で消えた
+		Assert.True(TestGame.Logged("list:InAppBillingManager"));
+		Assert.False(ind.activeSelf);
+		Assert.True(TestGame.Logged("purchaseFailedEvent: not paid: chip_550"));
+		Assert.Equal(chip, User.chip);
+	}
+
+	// 払うのはテストだけ: ストアの返事をOpenIABEventManagerのハンドラへ送る
+	[Fact]
+	public void PaidPurchaseIsConsumedAndCredited()
+	{
+		BootAll();
+		GameObject store = InAppBillingManager.instance.gameObject;
+		int chip = User.chip;
+		store.SendMessage("OnPurchaseSucceeded", "{\"sku\":\"chip_550\"}");
+		Assert.True(Host.RunUntil(() => Dialog() != null, 5));
+		Assert.Equal("チップを550枚獲得しました！", Dialog());
+		Assert.Equal(chip + 550, User.chip);
+		Assert.True(TestGame.Logged("IGAWorks: buy chip_550"));
+		Answer("bt_close");
+		// 在庫に残った購入は問い合わせで消費され、知らないSKUは加算しない
+		store.SendMessage("OnQueryInventorySucceeded", "{\"purchaseMap\":{\"chip_100\":{\"sku\":\"chip_100\"}}}");
+		Assert.True(Host.RunUntil(() => User.chip == chip + 650, 5));
+		Answer("bt_close");
+		store.SendMessage("OnConsumePurchaseSucceeded", "{\"sku\":\"chip_9\"}");
+		Host.Run(1);
+		Assert.True(TestGame.Logged("NotFound:chip_9"));
+		Assert.Null(Dialog());
+		Assert.Equal(chip + 650, User.chip);
+	}
+
+	[Fact]
+	public void J14_IndicatorAndTimePauseFollowRequests()
+	{
+		NewGame();
+		IndicatorManager im = IndicatorManager.instance;
+		EnemyView enemy = TestGame.Find("EnemyController").GetComponent<EnemyView>();
+		GameObject a = new GameObject("A"), b = new GameObject("B");
+		im.Show(a);
+		im.Show(b);
+		Assert.True(im.indicator.activeSelf);
+		Assert.False(enemy.enabled);
+		Assert.True(AdManager.instance.enabled);
+		im.Hide(a);
+		Host.Run(0.2f);
+		Assert.True(im.indicator.activeSelf && !enemy.enabled);
+		im.Hide(b);
+		Assert.False(im.indicator.activeSelf);
+		Assert.True(enemy.enabled);
+	}
+
+	[Fact]
+	public void J15_GetSpriteOfEveryKind()
+	{
+		TestGame.Boot();
+		var got = new Dictionary<DownloadManager.DOWNLOAD_TYPE, Sprite[]>();
+		DownloadManager dm = DownloadManager.instance;
+		dm.GetSprite(DownloadManager.DOWNLOAD_TYPE.LOCAL, "share_icon.png", s => got[DownloadManager.DOWNLOAD_TYPE.LOCAL] = s);
+		dm.GetSprite(DownloadManager.DOWNLOAD_TYPE.RESOURCE, "Image/UI/bt_home", s => got[DownloadManager.DOWNLOAD_TYPE.RESOURCE] = s);
+		dm.GetSprite(DownloadManager.DOWNLOAD_TYPE.RESOURCE_MULTI, "Image/UI/bt_home", s => got[DownloadManager.DOWNLOAD_TYPE.RESOURCE_MULTI] = s);
+		dm.GetSprite(DownloadManager.DOWNLOAD_TYPE.ASSETBUNDLE, "Img", "share_icon", s => got[DownloadManager.DOWNLOAD_TYPE.ASSETBUNDLE] = s);
+		dm.GetSprite(DownloadManager.DOWNLOAD_TYPE.ASSETBUNDLE_MULTI, "screenshot/popup", "clear_raion01", s => got[DownloadManager.DOWNLOAD_TYPE.ASSETBUNDLE_MULTI] = s);
+		dm.GetSprite(DownloadManager.DOWNLOAD_TYPE.WWW, "Img/share_icon.png", s => got[DownloadManager.DOWNLOAD_TYPE.WWW] = s);
+		dm.GetSprite(DownloadManager.DOWNLOAD_TYPE.WWW, "Img/none.png", s => got[DownloadManager.DOWNLOAD_TYPE.LOCAL] = null);
+		Assert.True(Host.RunUntil(() => got.Count == 6, 5));
+		Host.Run(0.5f);
+		foreach (var k in got)
+		{
+			Assert.True(k.Value.Length == 1 && k.Value[0] != null, k.Key.ToString());
+		}
+		Assert.Equal("bt_home", got[DownloadManager.DOWNLOAD_TYPE.RESOURCE][0].name);
+		Assert.Equal("clear_raion01", got[DownloadManager.DOWNLOAD_TYPE.ASSETBUNDLE_MULTI][0].name);
+		// 取ってきた1x1のPNGから作った絵
+		Assert.Equal(1f, got[DownloadManager.DOWNLOAD_TYPE.LOCAL][0].rect.width);
+		Assert.Equal(1f, got[DownloadManager.DOWNLOAD_TYPE.ASSETBUNDLE][0].rect.width);
+		Assert.Equal(1f, got[DownloadManager.DOWNLOAD_TYPE.WWW][0].rect.width);
+		Assert.True(TestGame.Logged("Failed Load WWW:/Img/none.png"));
+	}
+
+	[Fact]
+	public void J16_ReviewPopupOpensTheStoreAndRewardsOnce()
+	{
+		Shop("Review");
+		int chip = User.chip;
+		TestGame.Tap("ReviewPopup/AnimRoot/bt_review");
+		Assert.Contains("market://details?id=com.example.bakumatsushoot", Host.Opened);
+		Assert.True(Host.RunUntil(() => Dialog() != null, 5));
+		Assert.Equal("チップを10枚獲得しました！", Dialog());
+		Answer("bt_close");
+		TestGame.Tap("ReviewPopup/AnimRoot/bt_review");
+		Host.Run(2);
+		Assert.Equal(2, Host.Opened.FindAll(u => u.StartsWith("market:")).Count);
+		Assert.Null(Dialog());
+		Assert.Equal(chip + 10, User.chip);
+	}
+
+	// 催促: シェア3回ごと・ステージ・起動回数で出て、答えた回数が上限に達すると出ない
+	[Fact]
+	public void ReviewCheckPointsCountAndLeadUpToTheLimit()
+	{
+		TestGame.Boot();
+		ReviewManager rm = ReviewManager.instance;
+		rm.CheckPoint_Share();
+		rm.CheckPoint_Share();
+		Assert.Null(Dialog());
+		rm.CheckPoint_Share();
+		Assert.Equal("Are you enjoying the game?", Dialog());
+		Answer("bt_yes");
+		Assert.Equal("Would you write a review?", Dialog());
+		Answer("bt_no");
+		rm.CheckPoint_Stage(4);
+		Assert.Null(Dialog());
+		rm.CheckPoint_Stage(5);
+		Answer("bt_no");
+		Assert.Equal("Would you send us your opinion by mail?", Dialog());
+		Answer("bt_yes");
+		Assert.Contains("mailto:support@studio.example", Host.Opened);
+		for (int i = 1; i < 5; i++)
+		{
+			rm.CheckPoint_Start();
+			Host.Run(0.2f);
+			Assert.Equal(i, PlayerPrefs.GetInt("nowStartUpCnt"));
+		}
+		Assert.Null(Dialog());
+		rm.CheckPoint_Start();
+		Assert.True(Host.RunUntil(() => Dialog() != null, 2));
+		Assert.Equal(0, PlayerPrefs.GetInt("nowStartUpCnt"));
+		Answer("bt_no");
+		Answer("bt_no");
+		Assert.Equal(3, PlayerPrefs.GetInt("lead_review_or_mail_cnt"));
+		rm.CheckPoint_CharaBuy(2, 5);
+		Assert.Null(Dialog());
+		Assert.Equal(3, PlayerPrefs.GetInt("shareCnt"));
+		Assert.False(Host.Opened.Exists(u => u.StartsWith("market:")));
+	}
+
+	// 壁: wallは1つ、or_wallは全部を解く。条件が外れると閉じる
+	[Fact]
+	public void ReviewUnlocksAndLocksTheWall()
+	{
+		TestGame.Boot();
+		Server.bind["use_virtual_coin_less_or_equal"] = "or_wall";
+		UnityEngine.Object.Destroy(ReviewManager.instance.gameObject);
+		Host.Frame();
+		new GameObject().AddComponent<ReviewManager>();
+		Host.Run(0.2f);
+		ReviewManager rm = ReviewManager.instance;
+		Assert.False(rm.InvisibleWallButton());
+		rm.CheckPoint_CharaBuy(2, 5);
+		Answer("bt_no");
+		Answer("bt_no");
+		Assert.Equal(1, PlayerPrefs.GetInt("unlock_use_chara_buy"));
+		Assert.False(rm.InvisibleWallButton());
+		User.chip = 0;
+		Host.Frame();
+		Assert.True(rm.InvisibleWallButton());
+		User.chip = 30;
+		Host.Frame();
+		Assert.False(rm.InvisibleWallButton());
+	}
+
+	[Fact]
+	public void J17_ShareBoostPostsRewardsAndCounts()
+	{
+		Shop("ShareBoost");
+		int chip = User.chip;
+		TestGame.Tap("ShareBoostPopup/AnimRoot/share_03");
+		Assert.Contains("line://msg/image" + Application.persistentDataPath + "/share_icon.png", Host.Opened);
+		Assert.True(Host.RunUntil(() => Dialog() != null, 5));
+		Assert.Equal("チップを5枚獲得しました！", Dialog());
+		Answer("bt_close");
+		Assert.Equal(1, PlayerPrefs.GetInt("shareCnt"));
+		TestGame.Tap("ShareBoostPopup/AnimRoot/share_02");
+		Assert.Contains(Host.Opened, o => o.Contains("pkg=com.twitter.android") && o.Contains("STREAM=file://" + Application.persistentDataPath + "/share_icon.png"));
+		Assert.True(Host.RunUntil(() => Dialog() != null, 5));
+		Answer("bt_close");
+		Assert.Equal(chip + 10, User.chip);
+		Assert.Equal(2, PlayerPrefs.GetInt("shareCnt"));
+	}
+
+	// 1日3回まで、4回目は次の時刻を知らせる。日が変われば数え直す
+	[Fact]
+	public void ShareDailyLimit()
+	{
+		Fresh();
+		TestGame.Boot();
+		SNSManager sns = SNSManager.instance;
+		for (int i = 0; i < 3; i++)
+		{
+			sns.PostToLINE();
+			Host.Run(0.3f);
+		}
+		Assert.Null(Dialog());
+		Assert.Equal(3, PlayerPrefs.GetInt("nowCallCnt"));
+		sns.PostToLINE();
+		Host.Run(0.3f);
+		long old = long.Parse(PlayerPrefs.GetString("oldTime"));
+		string next = new DateTime(1970, 1, 1, 9, 0, 0).AddSeconds(old).ToString("MM/dd HH:mm");
+		Assert.Equal("今日のシェアは上限に達しました。" + Environment.NewLine + next + "以降にまたシェアしてください。", Dialog());
+		Answer("bt_close");
+		PlayerPrefs.SetString("oldTime", "" + (old - 86400));
+		sns.PostToLINE();
+		Host.Run(0.3f);
+		Assert.Null(Dialog());
+		Assert.Equal(1, PlayerPrefs.GetInt("nowCallCnt"));
+		Assert.Equal(5, Host.Opened.FindAll(u => u.StartsWith("line://msg/")).Count);
+	}
+}
