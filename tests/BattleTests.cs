@@ -10,7 +10,7 @@ public class BattleTests
 	// a played game (tutorial done) that starts on this floor
 	public static EnemyView Play(long floor)
 	{
-		typeof(App).TypeInitializer.Invoke(null, null);
+		TestGame.Fresh();
 		for (int i = 0; i < App.isTutorial.Length; i++) App.isTutorial[i] = true;
 		App.floor = App.stopFloor = floor;
 		App.stage = (int)floor;

@@ -86,7 +86,7 @@ public class DeviceTests
 	[Fact]
 	public void J21_InputManagersReachTheirObjects()
 	{
-		ServiceTests.Fresh();
+		TestGame.Fresh();
 		TestGame.Boot();
 		Host.Run(1);
 		// 押した物の上で離したときだけタイトルの背景に届く

@@ -91,7 +91,7 @@ public class HudTests : IDisposable
 	[Fact]
 	public void J30_HitEffectDamageNumbersAndWarning()
 	{
-		ShopTests.Play();
+		BattleTests.Play(15);
 		Assert.True(Host.RunUntil(() => Host.Find("EnemyController/Enemy_0") != null, 10));
 		Host.Point(TestGame.Find("HomeScene/Tap"));
 		Host.Press();

@@ -18,15 +18,9 @@ public class ServiceTests
 
 	internal static void Answer(string bt) { TestGame.Tap(DLG + bt); }
 
-	// 前のテストが残した静的な状態を起動したてのアプリに戻す
-	internal static void Fresh()
-	{
-		typeof(App).TypeInitializer.Invoke(null, null);
-	}
-
 	internal static void NewGame(string data = null)
 	{
-		Fresh();
+		TestGame.Fresh();
 		TestGame.ToMain(data);
 	}
 
@@ -237,7 +231,7 @@ public class ServiceTests
 	[Fact]
 	public void ShareDailyLimit()
 	{
-		Fresh();
+		TestGame.Fresh();
 		TestGame.Boot();
 		SNSManager sns = SNSManager.instance;
 		for (int i = 0; i < 3; i++)

@@ -13,8 +13,9 @@ public class ShopTests : IDisposable
 	// A new game in Main past the first-run tutorial, no popup flags up, no production.
 	internal static void Play()
 	{
-		TestGame.ToMain();
+		TestGame.Fresh();
 		for (int i = 0; i < App.isTutorial.Length; i++) App.isTutorial[i] = true;
+		TestGame.ToMain();
 		App.isNextStageAnim = App.isGameOverAnim = App.isRetryStageAnim = App.isStoryModeAnim = false;
 		App.prod = App.boostTimer = 0;
 	}

@@ -64,6 +64,14 @@ static class TestGame
 		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "Main" && UserDataManager.instance != null && !App.isStageStartAnim, 30), "main " + Application.loadedLevelName + App.isStageStartAnim + string.Join("\n", Host.Log));
 	}
 
+	// App's state as a newly started app has it (tests share one process)
+	public static void Fresh()
+	{
+		foreach (FieldInfo f in typeof(App).GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static))
+			if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+		typeof(App).TypeInitializer.Invoke(null, null);
+	}
+
 	public static GameObject Find(string path)
 	{
 		GameObject g = Host.Find(path);

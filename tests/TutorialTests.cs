@@ -20,7 +20,7 @@ public class TutorialTests
 	[Fact]
 	public void J29_TheFirstRunTutorialLiftsEachGateAsThePlayerDoesEachStep()
 	{
-		typeof(App).TypeInitializer.Invoke(null, null);
+		TestGame.Fresh();
 		string data = TestGame.NewFolder();
 		TestGame.ToMain(data);
 		Assert.Equal("ようこそ！戦い方を覚えよう。", Said());
@@ -81,7 +81,7 @@ public class TutorialTests
 		Mes(1);
 		Assert.True(App.isTutorial[2] && App.isTutorial[3]);
 		// a restart keeps it done
-		typeof(App).TypeInitializer.Invoke(null, null);
+		TestGame.Fresh();
 		TestGame.ToMain(data);
 		Assert.True(App.isTutorial[0] && App.isTutorial[3]);
 		Assert.False(TestGame.Find("TutorialController/Mes").activeSelf);

@@ -269,12 +269,14 @@ namespace UnityEngine
 		{
 			WWW.FinishPending(10000);
 			Time.Advance();
+			// a coroutine started during this frame goes on from the next one
+			var running = routines.ToArray();
 			Input.Begin();
 			foreach (var b in behaviours.ToArray())
 				if (!b.dead && !b.started && b.live) { b.started = true; Message(b, "Start"); }
 			foreach (var b in behaviours.ToArray())
 				if (!b.dead && b.started && b.live) Message(b, "Update");
-			foreach (var c in routines.ToArray())
+			foreach (var c in running)
 			{
 				if (c.done) continue;
 				if (c.owner.dead || !c.owner.go.activeInHierarchy) c.done = true;
