@@ -57,13 +57,11 @@ namespace ChartboostSDK
 
 		// The reward each location pays, as set on the network's dashboard.
 		static readonly Dictionary<string, int> rewards = new Dictionary<string, int> { { "reward", 10 } };
-		static bool inited;
 		static Action<bool> told;
 
 		// a new engine's listener (a restarted app) is told again
 		static void Use()
 		{
-			inited = true;
 			if (didInitialize == told) return;
 			told = didInitialize;
 			Debug.Log("Chartboost: initialized");
@@ -75,7 +73,7 @@ namespace ChartboostSDK
 			if (e != null) e(location);
 		}
 
-		public static bool isInitialized() { Use(); return inited; }
+		public static bool isInitialized() { Use(); return true; }
 
 		public static void setShouldPauseClickForConfirmation(bool shouldPause) { Use(); Debug.Log("Chartboost: pause click for confirmation " + shouldPause); }
 
