@@ -37,7 +37,6 @@ public class DialogManager : MonoBehaviour {
 
 		//ダイアログのオブジェクトを作る
 		dialog = Create("Dialog", Vector3.zero, transform);
-		dialog.AddComponent<Canvas>();
 		tmHeadline = Create("Headline", new Vector3(0, 150, 0), dialog.transform).AddComponent<TextMesh>();
 		tmMessage = Create("Message", new Vector3(0, 50, 0), dialog.transform).AddComponent<TextMesh>();
 		for (int i = 0; i < BUTTON_NAMES.Length; i++){

@@ -4,8 +4,6 @@ using VelriNex;
 // メイン画面の進行(ステージ開始・タイマー・クリアとゲームオーバーのポップアップ)
 public class MainController : MonoBehaviour {
 
-	public MAIN_STATUS status;
-
 	// ステージ開始の表示時間
 	private const float STAGE_START_TIME = 1.5f;
 	// 必殺技の演出時間
@@ -15,36 +13,13 @@ public class MainController : MonoBehaviour {
 	private float effectTimer;
 	private GameObject popup;
 
-	public enum MAIN_STATUS {
-		LOADING,
-		MAIN,
-	}
-
 	void Start () {
-		status = MAIN_STATUS.LOADING;
 		// 敵の初期化より先にフロアを読む
-		Init();
-	}
-
-	void Init () {
-		if (UserDataManager.instance == null) return;
 		App.LoadFloorData();
 		CameraUtility.instance.SceneTrans("HomeScene");
-		status = MAIN_STATUS.MAIN;
 	}
 
 	void Update () {
-		switch (status) {
-		case MAIN_STATUS.LOADING :
-			Init();
-			break;
-		case MAIN_STATUS.MAIN :
-			UpdateMain();
-			break;
-		}
-	}
-
-	void UpdateMain () {
 		float dt = Time.deltaTime;
 
 		// ステージ開始の表示が終わったら敵を出す(ストーリー中は待つ)

@@ -9,11 +9,6 @@ namespace VelriNex
     {
         public static string ReadAllText(string path)
         {
-            // 初回はファイルがないので空
-            if (!File.Exists(path))
-            {
-                return string.Empty;
-            }
             return Encoding.UTF8.GetString(Convert.FromBase64String(File.ReadAllText(path)));
         }
         public static void WriteAllText(string path, string text)
