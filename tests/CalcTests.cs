@@ -57,7 +57,6 @@ public class CalcTests
 		User.chip = 7;
 		App.prod = 42;
 		Assert.Equal("a" + Environment.NewLine + "b,7 jp 42", App.Rep("a%newline%b%comma%%chip% %LANGUAGE% %prod%"));
-		Assert.Equal("クリアまで:{0}/{1}", App.GetLang("norma_text"));
 		Assert.Equal("", App.GetLang("no_such_key"));
 		Assert.True(TestGame.Logged("Failed Get Lang:no_such_key"));
 

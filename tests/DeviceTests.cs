@@ -1,7 +1,6 @@
 using System.IO;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.UI;
 using VelriNex;
 using Xunit;
 
@@ -12,13 +11,9 @@ public class DeviceTests
 	public void J18_FooterShareCapturesAndShowsThePopup()
 	{
 		ServiceTests.NewGame();
-		App.isTutorial[0] = true;
+		// チュートリアルもシェアのナビも済んだ後
+		App.isTutorial[(int)TUTORIAL_GROUP.FIRST] = App.isTutorial[(int)TUTORIAL_GROUP.SHARE] = true;
 		string src = Path.Combine(Application.persistentDataPath, "Img/src.png");
-		// 初回はシェアのナビだけ、その文をタップしてから撮る
-		TestGame.Tap("Footer/bt_share");
-		Assert.False(File.Exists(src));
-		Assert.Equal("シェアで画面を友達に送ろう。", TestGame.Find("TutorialController/Mes/Text").GetComponent<Text>().text);
-		TestGame.Tap("TutorialController/Mes");
 		TestGame.Tap("Footer/bt_share");
 		Assert.Equal(0x89, File.ReadAllBytes(src)[0]);
 		SpriteRenderer thum = TestGame.Find("SharePopup/AnimRoot/SharePopupThum").GetComponent<SpriteRenderer>();

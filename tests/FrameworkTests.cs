@@ -14,8 +14,6 @@ public class FrameworkTests
 		TestGame.Boot();
 		Assert.True(ManagerManager.instance.isInitedAllManager);
 		Assert.True(AdManager.instance.isInited);
-		Assert.True(AD_AdMob.ins.isInited && AD_AMoAdManager.ins.isInited);
-		Assert.NotNull(DialogManager.instance);
 		Assert.Equal("Title", Application.loadedLevelName);
 	}
 

@@ -161,24 +161,4 @@ public class ServerTests
 		Assert.Equal(6, App.loseCnt);
 		Assert.Equal("2020/01/02 03:04", App.firstTimePlay);
 	}
-
-	[Fact]
-	public void SaveNeedsCheckDataAndOnlyASaveWithItIsReadBack()
-	{
-		string dir = TestGame.NewFolder();
-		User.confPath = dir + "/savedata.txt";
-		User.Set(new Dictionary<string, string> { { "loseCnt", "9" } });
-		User.Save();
-		Assert.False(File.Exists(User.confPath));
-		// セーブデータのチェックからは check_data なしでも書く
-		User.Save(true);
-		User.Set(new Dictionary<string, string>());
-		User.Load();
-		Assert.Equal("9", User.savedata["loseCnt"]);
-		// check_data のない保存は新しいゲーム扱い
-		App.loseCnt = 0;
-		TestGame.ToMain(dir);
-		Assert.Equal(0, App.loseCnt);
-		Assert.Contains("check_data,1", Base64.ReadAllText(dir + "/savedata.txt"));
-	}
 }

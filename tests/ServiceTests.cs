@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using VelriNex;
 using Xunit;
@@ -103,27 +104,28 @@ public class ServiceTests
 	{
 		TestGame.Boot();
 		var got = new Dictionary<DownloadManager.DOWNLOAD_TYPE, Sprite[]>();
+		bool failed = false;
 		DownloadManager dm = DownloadManager.instance;
 		dm.GetSprite(DownloadManager.DOWNLOAD_TYPE.LOCAL, "share_icon.png", s => got[DownloadManager.DOWNLOAD_TYPE.LOCAL] = s);
-		dm.GetSprite(DownloadManager.DOWNLOAD_TYPE.RESOURCE, "Image/UI/bt_home", s => got[DownloadManager.DOWNLOAD_TYPE.RESOURCE] = s);
-		dm.GetSprite(DownloadManager.DOWNLOAD_TYPE.RESOURCE_MULTI, "Image/UI/bt_home", s => got[DownloadManager.DOWNLOAD_TYPE.RESOURCE_MULTI] = s);
+		// フォルダ: RESOURCEはその名の1枚、RESOURCE_MULTIは中の全部
+		dm.GetSprite(DownloadManager.DOWNLOAD_TYPE.RESOURCE, "Prefab/Popup", s => got[DownloadManager.DOWNLOAD_TYPE.RESOURCE] = s);
+		dm.GetSprite(DownloadManager.DOWNLOAD_TYPE.RESOURCE_MULTI, "Prefab/Popup", s => got[DownloadManager.DOWNLOAD_TYPE.RESOURCE_MULTI] = s);
 		dm.GetSprite(DownloadManager.DOWNLOAD_TYPE.ASSETBUNDLE, "Img", "share_icon", s => got[DownloadManager.DOWNLOAD_TYPE.ASSETBUNDLE] = s);
 		dm.GetSprite(DownloadManager.DOWNLOAD_TYPE.ASSETBUNDLE_MULTI, "screenshot/popup", "clear_raion01", s => got[DownloadManager.DOWNLOAD_TYPE.ASSETBUNDLE_MULTI] = s);
 		dm.GetSprite(DownloadManager.DOWNLOAD_TYPE.WWW, "Img/share_icon.png", s => got[DownloadManager.DOWNLOAD_TYPE.WWW] = s);
-		dm.GetSprite(DownloadManager.DOWNLOAD_TYPE.WWW, "Img/none.png", s => got[DownloadManager.DOWNLOAD_TYPE.LOCAL] = null);
+		dm.GetSprite(DownloadManager.DOWNLOAD_TYPE.WWW, "Img/none.png", s => failed = true);
 		Assert.True(Host.RunUntil(() => got.Count == 6, 5));
 		Host.Run(0.5f);
-		foreach (var k in got)
-		{
-			Assert.True(k.Value.Length == 1 && k.Value[0] != null, k.Key.ToString());
-		}
-		Assert.Equal("bt_home", got[DownloadManager.DOWNLOAD_TYPE.RESOURCE][0].name);
-		Assert.Equal("clear_raion01", got[DownloadManager.DOWNLOAD_TYPE.ASSETBUNDLE_MULTI][0].name);
-		// 取ってきた1x1のPNGから作った絵
-		Assert.Equal(1f, got[DownloadManager.DOWNLOAD_TYPE.LOCAL][0].rect.width);
-		Assert.Equal(1f, got[DownloadManager.DOWNLOAD_TYPE.ASSETBUNDLE][0].rect.width);
-		Assert.Equal(1f, got[DownloadManager.DOWNLOAD_TYPE.WWW][0].rect.width);
+		Assert.False(failed);
 		Assert.True(TestGame.Logged("Failed Load WWW:/Img/none.png"));
+		Assert.Equal("Popup", Assert.Single(got[DownloadManager.DOWNLOAD_TYPE.RESOURCE]).name);
+		Assert.Equal(Directory.GetFiles(Path.Combine(Host.AssetsRoot, "Resources/Prefab/Popup")).Length, got[DownloadManager.DOWNLOAD_TYPE.RESOURCE_MULTI].Length);
+		Assert.Equal("BoostPopup", got[DownloadManager.DOWNLOAD_TYPE.RESOURCE_MULTI][0].name);
+		Assert.Equal("clear_raion01", Assert.Single(got[DownloadManager.DOWNLOAD_TYPE.ASSETBUNDLE_MULTI]).name);
+		// 取ってきた1x1のPNGから作った絵
+		Assert.Equal(1f, Assert.Single(got[DownloadManager.DOWNLOAD_TYPE.LOCAL]).rect.width);
+		Assert.Equal(1f, Assert.Single(got[DownloadManager.DOWNLOAD_TYPE.ASSETBUNDLE]).rect.width);
+		Assert.Equal(1f, Assert.Single(got[DownloadManager.DOWNLOAD_TYPE.WWW]).rect.width);
 	}
 
 	[Fact]
@@ -187,12 +189,7 @@ public class ServiceTests
 	[Fact]
 	public void ReviewUnlocksAndLocksTheWall()
 	{
-		TestGame.Boot();
-		Server.bind["use_virtual_coin_less_or_equal"] = "or_wall";
-		UnityEngine.Object.Destroy(ReviewManager.instance.gameObject);
-		Host.Frame();
-		new GameObject().AddComponent<ReviewManager>();
-		Host.Run(0.2f);
+		TestGame.Boot(null, () => Server.bind["use_virtual_coin_less_or_equal"] = "or_wall");
 		ReviewManager rm = ReviewManager.instance;
 		Assert.False(rm.InvisibleWallButton());
 		rm.CheckPoint_CharaBuy(2, 5);

@@ -46,12 +46,19 @@ static class TestGame
 	}
 
 	// A phone: boots from the Start scene until the Title scene is up and the server data is in.
-	public static void Boot(string dataPath = null)
+	// bound: changes the settings as soon as they are bound, before the managers read them
+	public static void Boot(string dataPath = null, Action bound = null)
 	{
 		StartServer();
 		Host.Start(Assets(), dataPath ?? NewFolder());
 		App.isInit = false;
+		Server.bind = null;
 		Host.LoadScene("Start");
+		if (bound != null)
+		{
+			Assert.True(Host.RunUntil(() => Server.bind != null, 30));
+			bound();
+		}
 		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "Title" && App.isInit, 60), "boot " + Application.loadedLevelName + App.isInit + string.Join("\n", Host.Log));
 	}
 

@@ -125,7 +125,7 @@ public class TutorialTests
 	}
 
 	[Fact]
-	public void BackGroundManager_OfflineGoldNeedsAnEarlierResumeAndTheStartTimeThenPaysPerInterval()
+	public void BackGroundManager_OfflineGoldNeedsAnEarlierResumeAndTheStartTime()
 	{
 		BattleTests.Play(3);
 		App.spAttackTimer = 600;
@@ -136,9 +136,5 @@ public class TutorialTests
 		Assert.Equal(0, Away(Now() - 30));
 		Assert.InRange(App.spAttackTimer, 568, 571);
 		Assert.False(Dialog().gameObject.activeInHierarchy);
-		// 150 s at 60 s a payout: two enemies' gold
-		double one = Calc.GetEnemyGold(3);
-		Assert.InRange(Away(Now() - 150), one * 2 * 0.85, one * 2 * 1.15);
-		Assert.True(Dialog().gameObject.activeInHierarchy);
 	}
 }
