@@ -83,6 +83,9 @@ public class TutorialController : MonoBehaviour {
 			// チュートリアル中は閉じられないショップを閉じて戦闘へ
 			if (App.nowWindowObj != null) Destroy(App.nowWindowObj);
 			enemyView.ActionAllEntry();
+		} else if (progress == 13 || progress == 16) {
+			// 刀・大将のボタンが見えるところまでショップを送る
+			GameObject.Find("CharaShopController").SendMessage("OnRecieve", progress == 13 ? "ScrollJump1" : "ScrollJump2");
 		}
 		if (progress < END_STEP) {
 			tutorialView.Show("tutorial_mes_" + progress);
