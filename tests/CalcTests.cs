@@ -44,10 +44,10 @@ public class CalcTests
 		Near(10 * Math.Pow(1.25, 11) * 3, Calc.GetEnemyHP(10));
 		Near(10 * Math.Pow(1.25, 21) * 4, Calc.GetEnemyHP(20));
 		Near(10 * Math.Pow(1.25, 104) * 4, Calc.GetEnemyHP(100));
-		// gold: HP * (1 + 0.1 * steps), steps capped at the border; x2 every 10th floor
-		Near(Calc.GetEnemyHP(5) * 1.6, Calc.GetEnemyGold(5));
-		Near(Calc.GetEnemyHP(10) * 2.1 * 2, Calc.GetEnemyGold(10));
-		Near(Calc.GetEnemyHP(101) * 11.1, Calc.GetEnemyGold(101));
+		// gold: HP * (8 + 0.1 * steps), steps capped at the border; x2 every 10th floor
+		Near(Calc.GetEnemyHP(5) * 8.6, Calc.GetEnemyGold(5));
+		Near(Calc.GetEnemyHP(10) * 9.1 * 2, Calc.GetEnemyGold(10));
+		Near(Calc.GetEnemyHP(101) * 18.1, Calc.GetEnemyGold(101));
 	}
 
 	[Fact]
