@@ -89,11 +89,15 @@ public class ServiceTests
 		im.Show(b);
 		Assert.True(im.indicator.activeSelf);
 		Assert.False(enemy.enabled);
-		Assert.True(AdManager.instance.enabled);
+		// the indicator and the UI keep running
+		Assert.True(AdManager.instance.enabled && im.enabled);
+		Assert.True(TestGame.Find("HomeScene/Battle/Bg").GetComponent<UnityEngine.UI.Image>().enabled);
 		im.Hide(a);
 		Host.Run(0.2f);
 		Assert.True(im.indicator.activeSelf && !enemy.enabled);
-		im.Hide(b);
+		// a request whose object is gone is dropped
+		UnityEngine.Object.Destroy(b);
+		Host.Run(0.2f);
 		Assert.False(im.indicator.activeSelf);
 		Assert.True(enemy.enabled);
 	}

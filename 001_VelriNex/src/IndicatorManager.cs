@@ -53,7 +53,7 @@ public class IndicatorManager : MonoBehaviour {
         requestList.Add(obj);
         if (timePauser == null)
         {
-            timePauser = new TimePauser(new GameObject[] { GameObject.Find("ManagerManager") });
+            timePauser = new TimePauser(new GameObject[] { GameObject.Find("ManagerManager"), gameObject });
         }
 
         if (!indicator.activeSelf)

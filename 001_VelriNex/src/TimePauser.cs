@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-//シーン上のMonoBehaviourを止める(keepの下は止めない)
+//シーン上のMonoBehaviourを止める(keepの下とUIの部品は止めない)
 public class TimePauser {
 
 	private GameObject[] keep;
@@ -14,7 +14,7 @@ public class TimePauser {
 
 	public void Pause(){
 		foreach (MonoBehaviour mb in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>()){
-			if (!mb.enabled || IsKeep(mb.transform)){
+			if (!mb.enabled || mb.GetType().Namespace == "UnityEngine.UI" || IsKeep(mb.transform)){
 				continue;
 			}
 			mb.enabled = false;
