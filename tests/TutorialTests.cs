@@ -24,6 +24,8 @@ public class TutorialTests
 		string data = TestGame.NewFolder();
 		TestGame.ToMain(data);
 		Assert.Equal("ようこそ！戦い方を覚えよう。", Said());
+		// no boss bar before a boss comes
+		Assert.False(TestGame.Find("HomeScene/Battle/BossHP").activeSelf);
 		// closed gates: the shop, the character shop before its step, the special attack
 		TestGame.Tap("Footer/bt_shop");
 		TestGame.Tap("Footer/bt_home");
@@ -42,11 +44,17 @@ public class TutorialTests
 		Assert.Equal(1, App.charaNum[2]);
 		Mes(1);
 		Assert.Null(Host.Find("CharaPopup"));
+		// the shop scrolls to the next button; the two kills pay the tutorial's purchases
+		Transform shop = TestGame.Find("CharaShopController").transform;
+		Assert.True(Host.RunUntil(() => Math.Abs(shop.localPosition.y - 240) <= 1, 3));
 		Step("Btn_Tap", 14);
 		Step("CharaPopup/AnimRoot/bt_buy", 15);
+		Assert.Equal(2, App.charaNum[1]);
 		Mes(1);
+		Assert.True(Host.RunUntil(() => Math.Abs(shop.localPosition.y - 422) <= 1, 3));
 		Step("Btn_HP", 17);
 		Step("CharaPopup/AnimRoot/bt_buy", 18);
+		Assert.Equal(2, App.charaNum[0]);
 		// the shop cannot be closed during the tutorial; the step closes it and sends the enemies
 		TestGame.Tap("CharaShopCanvas/bt_close");
 		Assert.NotNull(Host.Find("CharaShopCanvas"));
@@ -59,8 +67,9 @@ public class TutorialTests
 		Host.Hold(TestGame.Find("SPAttack"), 0.3f);
 		Assert.True(Host.RunUntil(() => App.isTutorial[0], 3));
 		Assert.False(TestGame.Find("TutorialController/Mes").activeSelf);
-		// the tutorial's kills clear the floor
+		// the tutorial's kills clear the floor, one win
 		Assert.True(Host.RunUntil(() => Host.Find("NextStagePopup") != null, 3));
+		Assert.Equal(1, App.winCnt);
 		TestGame.Tap("NextStagePopup/Buttons/bt_next");
 		Host.Run(2);
 		// each footer screen explains itself once (the shop's with the wall open: 5 ashigaru bought)
@@ -114,6 +123,9 @@ public class TutorialTests
 		App.resumeTimer = Now() - 7200;
 		App.spAttackTimer = 600;
 		double prod = App.prod;
+		// a paused app runs no frames
+		Host.Run(1);
+		Assert.Equal(600, App.spAttackTimer);
 		Host.Pause(false);
 		Host.Run(0.5f);
 		Assert.False(LocalNotification.scheduled.ContainsKey(id));

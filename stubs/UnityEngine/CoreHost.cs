@@ -23,6 +23,7 @@ namespace UnityEngine
 			Resources.Clear();
 			Time.Reset();
 			Input.Reset();
+			asleep = false;
 			AssetsRoot = Path.GetFullPath(assetsRoot);
 			Application.persistentDataPath = Path.GetFullPath(dataPath);
 			Directory.CreateDirectory(Application.persistentDataPath);
@@ -34,7 +35,10 @@ namespace UnityEngine
 
 		public static void LoadScene(string name) { Engine.LoadScene(name); }
 
-		public static void Frame() { Engine.Frame(); }
+		// a paused app runs no frames until it resumes
+		static bool asleep;
+
+		public static void Frame() { if (!asleep) Engine.Frame(); }
 
 		public static void Run(float seconds, bool realtime = false)
 		{
@@ -113,6 +117,7 @@ namespace UnityEngine
 
 		public static void Pause(bool paused)
 		{
+			asleep = paused;
 			foreach (var b in Engine.behaviours.ToArray())
 				if (!b.dead && b.awoken && b.go.activeInHierarchy) Engine.Message(b, "OnApplicationPause", paused);
 		}
