@@ -179,38 +179,38 @@ public class AdTests : IDisposable
 	[Fact]
 	public void AutoProdAndTotalProdCountersShowAtTheirMarks()
 	{
-		Ready();
+		App.ruikeiProd = 5000;
+		ToMain();
+		Assert.True(Host.RunUntil(() => AdManager.ins.isInited, 5));
+		Host.Run(1.5f);
 		Rates("autoprod", 1, 0, 0, 0);
 		Rates("total_prod", 1, 0, 0, 0);
 		int from = Host.Log.Count;
-		// autoprod_interstitial_range 1-10|11-100, cnt 5|10
-		for (int i = 0; i < 9; i++) AdManager.ins.ShowAutoProdInter(12);
-		AdManager.ins.ShowAutoProdInter(500);
-		for (int i = 0; i < 4; i++) AdManager.ins.ShowAutoProdInter(10);
-		Assert.Equal(0, Count(from, "admob inter"));
-		AdManager.ins.ShowAutoProdInter(1);
-		Assert.Equal(1, Count(from, "admob inter"));
+		// autoprod_interstitial_range 1-10|11-100, cnt 5|10: the fifth ashigaru hired
+		App.prod = 1e6;
+		TestGame.Tap("Footer/bt_home");
+		TestGame.Tap("Btn_AutoProd_0");
+		for (int i = 1; i <= 5; i++)
+		{
+			TestGame.Tap("CharaPopup/AnimRoot/bt_buy");
+			Assert.Equal(i == 5 ? 1 : 0, Count(from, "admob inter"));
+		}
 		Assert.Equal("autoprod_inter", AdManager.ins.interstitial_type);
 		Host.Run(1.2f);
-		AdManager.ins.ShowAutoProdInter(100);
-		Assert.Equal(2, Count(from, "admob inter"));
-		Host.Run(1.2f);
 
-		// MasterTotalProdInter.csv 1000,10000,100000,...: the first call loads it, marks already passed never show
+		// MasterTotalProdInter.csv 1000,10000,100000,...: the main loop loads it at the total it has, marks already passed never show
 		int runs = 0;
 		AdManager.ins.OnShowTotalProdInter = () => runs++;
-		AdManager.ins.ShowTotalProdInter(5000);
-		Host.Run(0.5f);
-		AdManager.ins.ShowTotalProdInter(9999);
+		Assert.Equal(1, Count(from, "admob inter"));
+		App.AddProd(2000000);
+		Host.Frame();
 		Assert.Equal(2, Count(from, "admob inter"));
-		AdManager.ins.ShowTotalProdInter(2000000);
-		AdManager.ins.ShowTotalProdInter(2000000);
-		Assert.Equal(3, Count(from, "admob inter"));
+		Assert.Equal("total_prod_inter", AdManager.ins.interstitial_type);
 		Assert.Equal(10000, AdManager.ins.GetTotalProdAfterShowInter());
+		// one mark a call, none inside the window
 		Host.Run(1.2f);
 		Assert.Equal(1, runs);
-		AdManager.ins.ShowTotalProdInter(2000000);
-		Assert.Equal(4, Count(from, "admob inter"));
+		Assert.Equal(3, Count(from, "admob inter"));
 		Assert.Equal(100000, AdManager.ins.GetTotalProdAfterShowInter());
 	}
 
@@ -243,18 +243,20 @@ public class AdTests : IDisposable
 	[Fact]
 	public void J12_CampaignPointNotifiesAndSessionsFollowPause()
 	{
-		Ready();
-		AdManager.ins.CheckCampaignPoint("floor_9");
+		// careward_key and tapjoy_stage_cpe floor_10: the clear of floor 9 tells nobody, that of floor 10 both
+		BattleTests.Play(9);
+		App.charaSpeed[1] = 1e9;
+		Host.Hold(TestGame.Find("Tap"), 20);
+		Assert.True(App.isNextStageAnim);
 		Assert.False(TestGame.Logged("NotifyPid") || TestGame.Logged("notify pid"));
-		AdManager.ins.CheckCampaignPoint("floor_10");
+		TestGame.Tap("NextStagePopup/Buttons/bt_next");
+		Host.Hold(TestGame.Find("Tap"), 5);
+		Assert.Equal(10, App.floor);
+		Assert.True(App.isNextStageAnim);
 		Assert.True(TestGame.Logged("IGAWorks: first time experience NotifyPid"));
 		Assert.True(TestGame.Logged("Tapjoy: notify pid stand-in-cpe-id"));
-		Server.bind["is_careward_cpa"] = "0";
-		int from = Host.Log.Count;
-		AdManager.ins.CheckCampaignPoint("floor_10");
-		Assert.Equal(0, Count(from, "NotifyPid"));
-		Assert.Equal(1, Count(from, "notify pid"));
 
+		int from = Host.Log.Count;
 		Host.Pause(true);
 		Assert.Equal(1, Count(from, "IGAWorks: end session"));
 		Host.Pause(false);

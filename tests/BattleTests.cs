@@ -8,13 +8,13 @@ using Xunit;
 public class BattleTests
 {
 	// a played game (tutorial done) that starts on this floor
-	public static EnemyView Play(long floor)
+	public static EnemyView Play(long floor, string data = null)
 	{
 		TestGame.Fresh();
 		for (int i = 0; i < App.isTutorial.Length; i++) App.isTutorial[i] = true;
 		App.floor = App.stopFloor = floor;
 		App.stage = (int)floor;
-		TestGame.ToMain();
+		TestGame.ToMain(data);
 		return TestGame.Find("EnemyController").GetComponent<EnemyView>();
 	}
 

@@ -143,11 +143,13 @@ public class ServiceTests
 		Assert.Equal(chip + 10, User.chip);
 	}
 
-	// 催促: シェア3回ごと・ステージ・起動回数で出て、答えた回数が上限に達すると出ない
+	// 催促: シェア3回ごと・5階のクリア・起動と停止の回数で出て、答えた回数が上限に達すると出ない
 	[Fact]
 	public void ReviewCheckPointsCountAndLeadUpToTheLimit()
 	{
-		TestGame.Boot();
+		string data = TestGame.NewFolder();
+		BattleTests.Play(4, data);
+		Assert.Equal(1, PlayerPrefs.GetInt("nowStartUpCnt"));
 		ReviewManager rm = ReviewManager.instance;
 		rm.CheckPoint_Share();
 		rm.CheckPoint_Share();
@@ -157,26 +159,31 @@ public class ServiceTests
 		Answer("bt_yes");
 		Assert.Equal("Would you write a review?", Dialog());
 		Answer("bt_no");
-		rm.CheckPoint_Stage(4);
+		App.charaSpeed[1] = 1e9;
+		Host.Hold(TestGame.Find("Tap"), 15);
+		Assert.True(App.isNextStageAnim);
 		Assert.Null(Dialog());
-		rm.CheckPoint_Stage(5);
+		TestGame.Tap("NextStagePopup/Buttons/bt_next");
+		Host.Hold(TestGame.Find("Tap"), 15);
 		Answer("bt_no");
 		Assert.Equal("Would you send us your opinion by mail?", Dialog());
 		Answer("bt_yes");
 		Assert.Contains("mailto:support@studio.example", Host.Opened);
-		for (int i = 1; i < 5; i++)
+		// 起動で1、停止のたびに1つ数え、5回目の起動で催促
+		for (int i = 2; i < 5; i++)
 		{
-			rm.CheckPoint_Start();
+			Host.Pause(true);
 			Host.Run(0.2f);
+			Host.Pause(false);
 			Assert.Equal(i, PlayerPrefs.GetInt("nowStartUpCnt"));
 		}
-		Assert.Null(Dialog());
-		rm.CheckPoint_Start();
-		Assert.True(Host.RunUntil(() => Dialog() != null, 2));
+		TestGame.ToMain(data);
+		Assert.Equal("Are you enjoying the game?", Dialog());
 		Assert.Equal(0, PlayerPrefs.GetInt("nowStartUpCnt"));
 		Answer("bt_no");
 		Answer("bt_no");
 		Assert.Equal(3, PlayerPrefs.GetInt("lead_review_or_mail_cnt"));
+		rm = ReviewManager.instance;
 		rm.CheckPoint_CharaBuy(2, 5);
 		Assert.Null(Dialog());
 		Assert.Equal(3, PlayerPrefs.GetInt("shareCnt"));

@@ -660,6 +660,10 @@ public class InputManager : MonoBehaviour {
 					App.charaSpeed[App.selectPopupCharaID]	= Calc.GetCharaDamage ((long)App.selectPopupCharaID, App.charaNum[App.selectPopupCharaID], charaDamage);
 					App.isUpdatedCharaSpeed = false;	
 					ReviewManager.instance.CheckPoint_CharaBuy(App.selectPopupCharaID,App.charaNum[App.selectPopupCharaID]);
+					// 子分(自動生産)は雇った人数でインタースティシャル
+					if (App.selectPopupCharaID >= 2) {
+						AdManager.ins.ShowAutoProdInter(App.charaNum[App.selectPopupCharaID]);
+					}
 					
 				} else {
 					App.nowPopupObj.SendMessage ("NotBuyAnim");

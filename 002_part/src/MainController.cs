@@ -17,6 +17,8 @@ public class MainController : MonoBehaviour {
 		// 敵の初期化より先にフロアを読む
 		App.LoadFloorData();
 		CameraUtility.instance.SceneTrans("HomeScene");
+		// 起動回数を数える(タイトルを抜けた時点でレビューの設定は読み込み済み)
+		ReviewManager.instance.CheckPoint_Start();
 	}
 
 	void Update () {
@@ -68,9 +70,15 @@ public class MainController : MonoBehaviour {
 			}
 		}
 
+		// 累計生産量が節目を超えたらインタースティシャル
+		AdManager.ins.ShowTotalProdInter(App.ruikeiProd);
+
 		// クリア
 		if (App.isClearAnim) {
 			App.isClearAnim = false;
+			// レビュー催促とキャンペーンの達成地点
+			ReviewManager.instance.CheckPoint_Stage((int)App.floor);
+			AdManager.ins.CheckCampaignPoint("floor_" + App.floor);
 			App.selectStoryID = 0;
 			int.TryParse(App.stagedata[App.stage - 1][UserDataManager.S_STORY], out App.selectStoryID);
 			App.isNextStageAnim = true;

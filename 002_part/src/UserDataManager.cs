@@ -24,6 +24,7 @@ public class UserDataManager : MonoBehaviour {
 	void OnApplicationPause (bool pauseStatus) {
 		if (pauseStatus) {
 			Sav();
+			ReviewManager.instance.CheckPoint_Pause();
 		}
 	}
 
