@@ -40,12 +40,20 @@ public class TitleModel : MonoBehaviour {
         OnDownloadFailed = null;
     }
 
-    private void DownloadGameData() {
-
+    // アイコン・アイテム画像・効果音を端末に落とす(展開済みなら取り直さない)
+    private IEnumerator DownloadGameData() {
+        string[] files = { "icon.zip", "item_popup.zip", "se.zip" };
+        foreach (string file in files) {
+            ServerManager.instance.Download(VelriNex.Server.AMS_DOWNLOAD, file, "zip", 0f);
+            while (ServerManager.instance.status == 1) {
+                yield return null;
+            }
+        }
     }
 
 	IEnumerator Init() {
         yield return null;
+        yield return StartCoroutine( DownloadGameData() );
         isInited = true;
     }
 
