@@ -29,12 +29,9 @@ public class DeviceTests
 	[Fact]
 	public void J19_SoundPlaysAndFollowsTheSliders()
 	{
-		// ダウンロード済みの効果音(1秒)
-		string data = TestGame.NewFolder();
-		string touch = Path.Combine(data, "se/touch.mp3");
-		Directory.CreateDirectory(Path.GetDirectoryName(touch));
-		File.WriteAllBytes(touch, new byte[16000]);
-		ServiceTests.NewGame(data);
+		// タイトルが落とした効果音(1秒)
+		ServiceTests.NewGame();
+		string touch = Path.Combine(Application.persistentDataPath, "se/touch.mp3");
 		// 0:BGM 1-3:SE
 		AudioSource[] s = new AudioSource[4];
 		s[0] = SoundManager.instance.GetComponent<AudioSource>();

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.IO.Compression;
 using GameServerStandIn;
 using UnityEngine;
 using VelriNex;
@@ -53,6 +54,7 @@ public class FrameworkTests
 	{
 		TestGame.Boot();
 		ServerManager sm = ServerManager.instance;
+		Assert.True(Host.RunUntil(TitleInited, 5));
 		string dl = Server.AMS_DOWNLOAD, zip = Server.APP_ROOT + "/sample.zip";
 		string my = Application.persistentDataPath + "/", data = GameServer.FindDataDir() + "/";
 		Assert.True(sm.Download(dl, "in_game_const.txt", "txt", 0));
@@ -77,13 +79,30 @@ public class FrameworkTests
 		Assert.Equal(File.ReadAllBytes(data + "sample.zip_2.downloadfile"), File.ReadAllBytes(my + "zip/sample.zip_2.downloadfile"));
 		Assert.True(sm.Download(zip, "sample.zip", "zip", 0, 1));
 		Assert.Equal(0, sm.status);
-		// 丸ごとの zip は展開する、手元の zip からも
-		Fetch(dl, "sample.zip", "zip");
-		Assert.Equal("hello", File.ReadAllText(my + "sample/hello.txt"));
-		Directory.Delete(my + "sample", true);
-		Assert.True(sm.Download(dl, "sample.zip", "zip", 0));
-		Assert.Equal(0, sm.status);
-		Assert.True(File.Exists(my + "sample/hello.txt"));
+		// タイトルが落として展開した zip
+		foreach (string z in new[] { "icon", "item_popup", "se" })
+			using (ZipArchive a = ZipFile.OpenRead(data + z + ".zip"))
+				foreach (ZipArchiveEntry e in a.Entries)
+					Assert.True(File.Exists(my + e.FullName), e.FullName);
+		// 次の起動では取りに行かない(行けば失敗する)、消えたフォルダは手元の zip から
+		File.WriteAllText(my + "se/touch.mp3", "old");
+		Directory.Delete(my + "item_popup", true);
+		TestGame.Boot(my);
+		Server.AMS_DOWNLOAD = Server.APP_ROOT + "/none.php";
+		try {
+			Assert.True(Host.RunUntil(TitleInited, 5));
+		} finally {
+			Server.AMS_DOWNLOAD = dl;
+		}
+		Assert.False(TestGame.Logged("Failed : "));
+		Assert.Equal("old", File.ReadAllText(my + "se/touch.mp3"));
+		Assert.True(File.Exists(my + "item_popup/item_thum_1.png"));
+	}
+
+	static bool TitleInited()
+	{
+		GameObject t = Host.Find("TitleView");
+		return t != null && t.GetComponent<TitleModel>().isInited;
 	}
 
 	[Fact]

@@ -18,10 +18,10 @@ public class ServiceTests
 
 	internal static void Answer(string bt) { TestGame.Tap(DLG + bt); }
 
-	internal static void NewGame(string data = null)
+	internal static void NewGame()
 	{
 		TestGame.Fresh();
-		TestGame.ToMain(data);
+		TestGame.ToMain();
 	}
 
 	// チュートリアル後の本編でショップのボタンを押す

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -36,8 +35,6 @@ public class ShopTests : IDisposable
 	public void J26_CharaShopBuysLevelsUpUnlocksNextAndCloses()
 	{
 		Play();
-		Directory.CreateDirectory(Application.persistentDataPath + "/icon");
-		File.Copy(Application.persistentDataPath + "/share_icon.png", Application.persistentDataPath + "/icon/chara_icon02.png");
 		App.cntLookedStory[2] = 1;
 		TestGame.Tap("Footer/bt_home");
 		string c0 = Chara + "Group_Chara/Btn_AutoProd_0", c1 = Chara + "Group_Chara/Btn_AutoProd_1", c2 = Chara + "Group_Chara/Btn_AutoProd_2";
