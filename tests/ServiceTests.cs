@@ -179,8 +179,8 @@ public class ServiceTests
 		for (int i = 2; i < 5; i++)
 		{
 			Host.Pause(true);
-			Host.Run(0.2f);
 			Host.Pause(false);
+			Host.Run(0.2f);
 			Assert.Equal(i, PlayerPrefs.GetInt("nowStartUpCnt"));
 		}
 		TestGame.ToMain(data);
