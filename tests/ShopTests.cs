@@ -127,6 +127,10 @@ public class ShopTests : IDisposable
 		TestGame.Tap(Items + "item_5");
 		TestGame.Tap("ItemPopup/AnimRoot/bt_buy");
 		Assert.Equal(11, App.charaNum[2]);
+		// the levels count at once, as a popup purchase's do
+		Assert.Equal(Calc.GetCharaDamage(2, 11, 10), App.charaSpeed[2]);
+		Host.Frame();
+		Assert.Equal(App.charaSpeed[2], App.prodSpeed);
 		TestGame.Tap("ShopCanvas/bt_close");
 		Assert.Null(Host.Find("ShopCanvas"));
 	}
@@ -204,11 +208,12 @@ public class ShopTests : IDisposable
 	[Fact]
 	public void GetResultItem_KeyValueAndKeyIdPlusN()
 	{
-		Host.Start(Host.AssetsRoot, TestGame.NewFolder());
+		TestGame.Boot();
 		var im = new GameObject("im").AddComponent<InputManager>();
 		MethodInfo m = typeof(InputManager).GetMethod("GetResultItem", BindingFlags.NonPublic | BindingFlags.Instance);
 		Action<string> get = s => m.Invoke(im, new object[] { s });
 		App.charaNum = new int[6];
+		App.charaSpeed = new double[6];
 		App.itemNum = new int[11];
 
 		get("charaNum_3+2|boostTimer=45|prodBoostSpeed=3");

@@ -1481,6 +1481,10 @@ public class InputManager : MonoBehaviour {
 										case "charaNum":
 
 											App.charaNum[getItemId] += (int)getItemValue;
+											// 買ったレベルをすぐ強さに反映する(ポップアップの購入と同じ計算)
+											double.TryParse (App.chara[getItemId][2], out getItemValue);
+											App.charaSpeed[getItemId] = Calc.GetCharaDamage (getItemId, App.charaNum[getItemId], getItemValue);
+											App.isUpdatedCharaSpeed = false;
 											break;
 										}
 								}
