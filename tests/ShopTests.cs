@@ -57,6 +57,8 @@ public class ShopTests : IDisposable
 		App.prod = 100;
 		TestGame.Tap("CharaPopup/AnimRoot/bt_buy");
 		Assert.Equal(new[] { 1, 0, -1 }, new[] { App.charaNum[2], App.charaNum[3], App.charaNum[4] });
+		// the unlocked one has bought nothing yet: no speed (not the formula's level -1)
+		Assert.Equal(0, App.charaSpeed[3]);
 		Assert.Equal(100 - Calc.CostChara(10, 0, 2), App.prod, 6);
 		Assert.Equal(Calc.GetCharaDamage(2, 1, 10), App.charaSpeed[2]);
 		Assert.Equal(App.charaSpeed[2], App.prodSpeed);

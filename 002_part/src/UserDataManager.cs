@@ -92,7 +92,7 @@ public class UserDataManager : MonoBehaviour {
 		for (int i = 0; i < App.charaNum.Length; i++) {
 			double init = 0;
 			double.TryParse(App.chara[i][2], out init);
-			App.charaSpeed[i] = Calc.GetCharaDamage(i, App.charaNum[i], init);
+			App.charaSpeed[i] = Calc.GetCharaDamage(i, System.Math.Max(0, App.charaNum[i]), init);
 		}
 		App.isUpdatedCharaSpeed = false;
 		Sav();
