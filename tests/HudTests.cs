@@ -68,6 +68,10 @@ public class HudTests : IDisposable
 		Assert.Equal("123", string.Concat(new[] { "100", "10", "1" }.Select(d => Get<SpriteRenderer>("HomeScene/FloorCounter/" + d).sprite.name)));
 		Assert.Equal("Stage02", Get<SpriteRenderer>("HomeScene/StageBG").sprite.name);
 		Assert.Equal("Stage2", Get<TextMesh>("HomeScene/StageCounter").text);
+		// the boost ends, and its multiplier with it
+		App.boostTimer = 0.01f;
+		Host.Run(0.1f);
+		Assert.Equal("0/秒", Get<TextMesh>("HomeScene/SpeedCounter").text);
 
 		// a full gauge shows the skill's image and flashes
 		App.spAttackID = 3;

@@ -36,6 +36,7 @@ public class MainController : MonoBehaviour {
 			App.boostTimer -= dt;
 			if (App.boostTimer <= 0) {
 				App.boostTimer = 0;
+				App.prodBoostSpeed = 0;
 				App.isUpdatedCharaSpeed = false;
 			}
 		}
