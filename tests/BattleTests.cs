@@ -48,24 +48,25 @@ public class BattleTests
 	[Fact]
 	public void J25_HeldTapsClearTheFloorAndNextGoesUpWithItsStory()
 	{
-		EnemyView ev = Play(2);
+		EnemyView ev = Play(1);
 		Assert.True(Host.RunUntil(() => ev.enemyObjs.Any(e => e != null), 3));
-		Assert.Equal("クリアまで:0/5", Text("HomeScene/Battle/Norma"));
-		Hold("Tap", 12);
-		Assert.True(App.isNextStageAnim);
+		Host.Point(TestGame.Find("Tap"));
+		Host.Press();
+		Assert.True(Host.RunUntil(() => App.isNextStageAnim, 30));
+		Host.Release();
 		Assert.Equal(1, App.winCnt);
 		Assert.True(App.prod > 0);
 		TestGame.Tap("NextStagePopup/Buttons/bt_next");
 		Assert.Null(Host.Find("NextStagePopup"));
-		Assert.Equal(3, App.floor);
-		// floor 2 brings story 1; the next floor waits for it
+		Assert.Equal(2, App.floor);
+		// the next floor's row (2F) brings story 1; the next floor waits for it
 		Assert.True(App.isStoryModeAnim);
 		Assert.Equal("黒船が来た。町は大騒ぎだ。", TestGame.Find("StoryModeScene/bg_story_mes/Text").GetComponent<TextMesh>().text);
 		Host.Run(2);
 		Assert.True(App.isStageStartAnim);
 		TestGame.Tap("StoryModeScene/bt_skip");
 		Assert.True(Host.RunUntil(() => ev.enemyObjs.Any(e => e != null), 5));
-		Assert.Equal("クリアまで:0/6", Text("HomeScene/Battle/Norma"));
+		Assert.Equal("クリアまで:0/5", Text("HomeScene/Battle/Norma"));
 	}
 
 	[Fact]

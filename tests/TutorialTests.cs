@@ -62,6 +62,7 @@ public class TutorialTests
 		// the tutorial's kills clear the floor
 		Assert.True(Host.RunUntil(() => Host.Find("NextStagePopup") != null, 3));
 		TestGame.Tap("NextStagePopup/Buttons/bt_next");
+		TestGame.Tap("StoryModeScene/bt_skip");
 		Host.Run(2);
 		// each footer screen explains itself once (the shop's with the wall open: 5 ashigaru bought)
 		PlayerPrefs.SetInt("unlock_use_chara_buy", 1);

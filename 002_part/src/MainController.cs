@@ -73,7 +73,7 @@ public class MainController : MonoBehaviour {
 		if (App.isClearAnim) {
 			App.isClearAnim = false;
 			App.selectStoryID = 0;
-			int.TryParse(App.stagedata[App.stage - 1][UserDataManager.S_STORY], out App.selectStoryID);
+			int.TryParse(App.stagedata[App.stage % App.stagedata.Length][UserDataManager.S_STORY], out App.selectStoryID);
 			App.isNextStageAnim = true;
 		}
 
