@@ -181,4 +181,26 @@ public class BattleTests
 		Host.Run(0.5f);
 		Assert.False(TestGame.Find("HomeScene/FightBoss").GetComponent<Button>().interactable);
 	}
+
+	// the table's last floor is 100F; past it the floors loop from the table's first row
+	[Fact]
+	public void Floors_LoopPastTheTablesLastFloor()
+	{
+		EnemyView ev = Play(100);
+		Host.Run(0.5f);
+		TestGame.Tap("HomeScene/FightBoss");
+		Assert.Equal(new[] { 99, 0 }, new[] { App.stage, App.loopcnt });
+		Host.Run(2);
+		TestGame.Tap("HomeScene/FightBoss");
+		Assert.Equal(new[] { 100, 0 }, new[] { App.stage, App.loopcnt });
+		// the boss beaten, the next floor is the next loop's first
+		Assert.True(Host.RunUntil(() => !App.isStageStartAnim && ev.enemyObjs.Any(e => e != null), 5));
+		App.charaSpeed[1] = App.playerHP = App.charaSpeed[0] = 1e15;
+		Hold("Tap", 0.5f);
+		Assert.True(Host.RunUntil(() => Host.Find("NextStagePopup") != null, 5));
+		TestGame.Tap("NextStagePopup/Buttons/bt_next");
+		Assert.Equal(101, App.floor);
+		Assert.Equal(new[] { 1, 1 }, new[] { App.stage, App.loopcnt });
+		Assert.True(Host.RunUntil(() => ev.enemyObjs.Any(e => e != null), 5));
+	}
 }

@@ -133,8 +133,13 @@ public class HudTests : IDisposable
 		Assert.Equal(100000, App.prod);
 		Host.Send(Stories, "EditFloor", "25");
 		Assert.Equal(25, App.floor);
-		Assert.Equal(25 % (App.stagedata.Length - 1), App.stage);
-		Assert.Equal(25 / (App.stagedata.Length - 1), App.loopcnt);
+		Assert.Equal(25, App.stage);
+		Assert.Equal(0, App.loopcnt);
+		// the table's last floor, then the next loop's first
+		Host.Send(Stories, "EditFloor", "100");
+		Assert.Equal(new[] { 100, 0 }, new[] { App.stage, App.loopcnt });
+		Host.Send(Stories, "EditFloor", "101");
+		Assert.Equal(new[] { 1, 1 }, new[] { App.stage, App.loopcnt });
 		double saved;
 		User.GetData("prod", out saved);
 		Assert.Equal(100000, saved);

@@ -51,8 +51,8 @@ public class FightBoss : MonoBehaviour {
             App.isNegativeFeedBack = false;
             App.floor = App.stopFloor;
 
-            App.stage = (int)( App.floor % ( App.stagedata.GetLength( 0 ) - 1 ) );
-            App.loopcnt = (int)( App.floor / ( App.stagedata.GetLength( 0 ) - 1 ) );
+            App.stage = (int)( ( App.floor - 1 ) % App.stagedata.GetLength( 0 ) + 1 );
+            App.loopcnt = (int)( ( App.floor - 1 ) / App.stagedata.GetLength( 0 ) );
 
             App.LoadFloorData();
             
@@ -67,8 +67,8 @@ public class FightBoss : MonoBehaviour {
                 App.floor--;
             }
 
-            App.stage = (int)( App.floor % ( App.stagedata.GetLength( 0 ) - 1 ) );
-            App.loopcnt = (int)( App.floor / ( App.stagedata.GetLength( 0 ) - 1 ) );
+            App.stage = (int)( ( App.floor - 1 ) % App.stagedata.GetLength( 0 ) + 1 );
+            App.loopcnt = (int)( ( App.floor - 1 ) / App.stagedata.GetLength( 0 ) );
 
             App.LoadFloorData();
         }

@@ -1165,6 +1165,10 @@ public class InputManager : MonoBehaviour {
 				
 				
 				App.stage++;
+				if (App.stage > App.stagedata.Length) {
+					App.loopcnt++;
+					App.stage = 1;
+				}
 				App.floor++;
 				App.stopFloor = App.floor;
 			}
@@ -1231,8 +1235,8 @@ public class InputManager : MonoBehaviour {
 				
 				long.TryParse(Server.GetBind("debug_warp_goto_floor"), out App.floor);
 				
-				App.stage = (int)(App.floor % (App.stagedata.GetLength(0) - 1));
-				App.loopcnt = (int)(App.floor / (App.stagedata.GetLength(0) - 1));
+				App.stage = (int)((App.floor - 1) % App.stagedata.GetLength(0) + 1);
+				App.loopcnt = (int)((App.floor - 1) / App.stagedata.GetLength(0));
 				double.TryParse(Server.GetBind("debug_warp_getE"), out App.prod);
 				Debug.Log("** /DebugPoint **");
 			}

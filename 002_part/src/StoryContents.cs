@@ -53,8 +53,8 @@ public class StoryContents : MonoBehaviour {
 	// フロアを書き換える
 	public void EditFloor(string str) {
 		long.TryParse(str, out App.floor);
-		App.stage = (int)(App.floor % (App.stagedata.GetLength(0) - 1));
-		App.loopcnt = (int)(App.floor / (App.stagedata.GetLength(0) - 1));
+		App.stage = (int)((App.floor - 1) % App.stagedata.GetLength(0) + 1);
+		App.loopcnt = (int)((App.floor - 1) / App.stagedata.GetLength(0));
 		UserDataManager.instance.Sav();
 	}
 
