@@ -48,24 +48,25 @@ public class BattleTests
 	[Fact]
 	public void J25_HeldTapsClearTheFloorAndNextGoesUpWithItsStory()
 	{
-		EnemyView ev = Play(2);
+		EnemyView ev = Play(1);
 		Assert.True(Host.RunUntil(() => ev.enemyObjs.Any(e => e != null), 3));
-		Assert.Equal("クリアまで:0/5", Text("HomeScene/Battle/Norma"));
-		Hold("Tap", 12);
-		Assert.True(App.isNextStageAnim);
+		Host.Point(TestGame.Find("Tap"));
+		Host.Press();
+		Assert.True(Host.RunUntil(() => App.isNextStageAnim, 30));
+		Host.Release();
 		Assert.Equal(1, App.winCnt);
 		Assert.True(App.prod > 0);
 		TestGame.Tap("NextStagePopup/Buttons/bt_next");
 		Assert.Null(Host.Find("NextStagePopup"));
-		Assert.Equal(3, App.floor);
-		// floor 2 brings story 1; the next floor waits for it
+		Assert.Equal(2, App.floor);
+		// the next floor's row (2F) brings story 1; the next floor waits for it
 		Assert.True(App.isStoryModeAnim);
 		Assert.Equal("黒船が来た。町は大騒ぎだ。", TestGame.Find("StoryModeScene/bg_story_mes/Text").GetComponent<TextMesh>().text);
 		Host.Run(2);
 		Assert.True(App.isStageStartAnim);
 		TestGame.Tap("StoryModeScene/bt_skip");
 		Assert.True(Host.RunUntil(() => ev.enemyObjs.Any(e => e != null), 5));
-		Assert.Equal("クリアまで:0/6", Text("HomeScene/Battle/Norma"));
+		Assert.Equal("クリアまで:0/5", Text("HomeScene/Battle/Norma"));
 	}
 
 	[Fact]
@@ -179,5 +180,27 @@ public class BattleTests
 		Play(11);
 		Host.Run(0.5f);
 		Assert.False(TestGame.Find("HomeScene/FightBoss").GetComponent<Button>().interactable);
+	}
+
+	// the table's last floor is 100F; past it the floors loop from the table's first row
+	[Fact]
+	public void Floors_LoopPastTheTablesLastFloor()
+	{
+		EnemyView ev = Play(100);
+		Host.Run(0.5f);
+		TestGame.Tap("HomeScene/FightBoss");
+		Assert.Equal(new[] { 99, 0 }, new[] { App.stage, App.loopcnt });
+		Host.Run(2);
+		TestGame.Tap("HomeScene/FightBoss");
+		Assert.Equal(new[] { 100, 0 }, new[] { App.stage, App.loopcnt });
+		// the boss beaten, the next floor is the next loop's first
+		Assert.True(Host.RunUntil(() => !App.isStageStartAnim && ev.enemyObjs.Any(e => e != null), 5));
+		App.charaSpeed[1] = App.playerHP = App.charaSpeed[0] = 1e15;
+		Hold("Tap", 0.5f);
+		Assert.True(Host.RunUntil(() => Host.Find("NextStagePopup") != null, 5));
+		TestGame.Tap("NextStagePopup/Buttons/bt_next");
+		Assert.Equal(101, App.floor);
+		Assert.Equal(new[] { 1, 1 }, new[] { App.stage, App.loopcnt });
+		Assert.True(Host.RunUntil(() => ev.enemyObjs.Any(e => e != null), 5));
 	}
 }

@@ -54,6 +54,8 @@ public class ShopTests : IDisposable
 		App.prod = 100;
 		TestGame.Tap("CharaPopup/AnimRoot/bt_buy");
 		Assert.Equal(new[] { 1, 0, -1 }, new[] { App.charaNum[2], App.charaNum[3], App.charaNum[4] });
+		// the unlocked one has bought nothing yet: no speed (not the formula's level -1)
+		Assert.Equal(0, App.charaSpeed[3]);
 		Assert.Equal(100 - Calc.CostChara(10, 0, 2), App.prod, 6);
 		Assert.Equal(Calc.GetCharaDamage(2, 1, 10), App.charaSpeed[2]);
 		Assert.Equal(App.charaSpeed[2], App.prodSpeed);
@@ -124,6 +126,10 @@ public class ShopTests : IDisposable
 		TestGame.Tap(Items + "item_5");
 		TestGame.Tap("ItemPopup/AnimRoot/bt_buy");
 		Assert.Equal(11, App.charaNum[2]);
+		// the levels count at once, as a popup purchase's do
+		Assert.Equal(Calc.GetCharaDamage(2, 11, 10), App.charaSpeed[2]);
+		Host.Frame();
+		Assert.Equal(App.charaSpeed[2], App.prodSpeed);
 		TestGame.Tap("ShopCanvas/bt_close");
 		Assert.Null(Host.Find("ShopCanvas"));
 	}
@@ -201,11 +207,12 @@ public class ShopTests : IDisposable
 	[Fact]
 	public void GetResultItem_KeyValueAndKeyIdPlusN()
 	{
-		Host.Start(Host.AssetsRoot, TestGame.NewFolder());
+		TestGame.Boot();
 		var im = new GameObject("im").AddComponent<InputManager>();
 		MethodInfo m = typeof(InputManager).GetMethod("GetResultItem", BindingFlags.NonPublic | BindingFlags.Instance);
 		Action<string> get = s => m.Invoke(im, new object[] { s });
 		App.charaNum = new int[6];
+		App.charaSpeed = new double[6];
 		App.itemNum = new int[11];
 
 		get("charaNum_3+2|boostTimer=45|prodBoostSpeed=3");

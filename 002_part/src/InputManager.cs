@@ -1169,6 +1169,10 @@ public class InputManager : MonoBehaviour {
 				
 				
 				App.stage++;
+				if (App.stage > App.stagedata.Length) {
+					App.loopcnt++;
+					App.stage = 1;
+				}
 				App.floor++;
 				App.stopFloor = App.floor;
 			}
@@ -1235,8 +1239,8 @@ public class InputManager : MonoBehaviour {
 				
 				long.TryParse(Server.GetBind("debug_warp_goto_floor"), out App.floor);
 				
-				App.stage = (int)(App.floor % (App.stagedata.GetLength(0) - 1));
-				App.loopcnt = (int)(App.floor / (App.stagedata.GetLength(0) - 1));
+				App.stage = (int)((App.floor - 1) % App.stagedata.GetLength(0) + 1);
+				App.loopcnt = (int)((App.floor - 1) / App.stagedata.GetLength(0));
 				double.TryParse(Server.GetBind("debug_warp_getE"), out App.prod);
 				Debug.Log("** /DebugPoint **");
 			}
@@ -1485,6 +1489,10 @@ public class InputManager : MonoBehaviour {
 										case "charaNum":
 
 											App.charaNum[getItemId] += (int)getItemValue;
+											// 買ったレベルをすぐ強さに反映する(ポップアップの購入と同じ計算)
+											double.TryParse (App.chara[getItemId][2], out getItemValue);
+											App.charaSpeed[getItemId] = Calc.GetCharaDamage (getItemId, App.charaNum[getItemId], getItemValue);
+											App.isUpdatedCharaSpeed = false;
 											break;
 										}
 								}

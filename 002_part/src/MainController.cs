@@ -38,6 +38,7 @@ public class MainController : MonoBehaviour {
 			App.boostTimer -= dt;
 			if (App.boostTimer <= 0) {
 				App.boostTimer = 0;
+				App.prodBoostSpeed = 0;
 				App.isUpdatedCharaSpeed = false;
 			}
 		}
@@ -80,7 +81,7 @@ public class MainController : MonoBehaviour {
 			ReviewManager.instance.CheckPoint_Stage((int)App.floor);
 			AdManager.ins.CheckCampaignPoint("floor_" + App.floor);
 			App.selectStoryID = 0;
-			int.TryParse(App.stagedata[App.stage - 1][UserDataManager.S_STORY], out App.selectStoryID);
+			int.TryParse(App.stagedata[App.stage % App.stagedata.Length][UserDataManager.S_STORY], out App.selectStoryID);
 			App.isNextStageAnim = true;
 		}
 
