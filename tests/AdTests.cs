@@ -83,6 +83,15 @@ public class AdTests : IDisposable
 		int hide = log.IndexOf("AdMob: hide banner");
 		Assert.True(hide >= 0 && hide < log.IndexOf("AMoAd: show banner"), string.Join("\n", log));
 		Assert.False(AD_AdMob.ins.isBannerShow);
+		// 切り替えを待つ間にインターが来たら、その間はバナーを出さない
+		Banners(1, 0, 0, 0);
+		AdManager.ins.StartCoroutine(AdManager.ins.ShowBanner());
+		Host.Run(0.1f);
+		AdManager.ins.DeactiveInterstitial(1);
+		Host.Run(0.7f);
+		Assert.False(AD_AdMob.ins.isBannerShow);
+		Host.Run(1);
+		Assert.True(AD_AdMob.ins.isBannerShow);
 	}
 
 	[Fact]

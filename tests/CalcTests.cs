@@ -38,8 +38,8 @@ public class CalcTests
 		Near(10 * Math.Pow(1.25, 6), Calc.GetEnemyHP(5));
 		Near(10 * Math.Pow(1.25, 50), Calc.GetEnemyHP(49));
 		Near(10 * Math.Pow(1.25, 55), Calc.GetEnemyHP(51));
-		// section 2 (past floor 100): 1 * 1.28^101 * 1.2^(steps past 101)
-		Near(Math.Pow(1.28, 101) * Math.Pow(1.2, 4), Calc.GetEnemyHP(101));
+		// section 2 (past floor 100): 10 * 1.28^101 * 1.2^(steps past 101)
+		Near(10 * Math.Pow(1.28, 101) * Math.Pow(1.2, 4), Calc.GetEnemyHP(101));
 		// every 10th floor: x3 where floor % 20 == 10, x4 where it is 0
 		Near(10 * Math.Pow(1.25, 11) * 3, Calc.GetEnemyHP(10));
 		Near(10 * Math.Pow(1.25, 21) * 4, Calc.GetEnemyHP(20));

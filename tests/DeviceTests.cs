@@ -97,6 +97,14 @@ public class DeviceTests
 		GameObject tap = TestGame.Find("HomeScene/Tap");
 		int n = App.tapCnt;
 		Host.Tap(tap);
+		// 押したまま外へずらすと送らない
+		Host.Point(tap);
+		Host.Press();
+		Host.Frame();
+		Host.Point(null);
+		Host.Run(1);
+		Host.Release();
+		Host.Frame();
 		Assert.Equal(n, App.tapCnt);
 		Host.Hold(tap, 1);
 		// 最初の敵は数回で倒れる

@@ -26,7 +26,18 @@ public class FrameworkTests
 		App.simplePopup = null;
 		User.languageDir = "";
 		App.UpdateLang("norma_text", "");
-		TestGame.Boot();
+		// 保存済みの設定ファイルはリリースでは残る
+		string dir = TestGame.NewFolder();
+		File.WriteAllText(dir + "/" + App.confFileName, "kept");
+		// 小数点がコンマの端末でも表の小数を読む
+		CultureInfo c = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try {
+			TestGame.Boot(dir);
+		} finally {
+			CultureInfo.CurrentCulture = c;
+		}
+		Assert.True(File.Exists(dir + "/" + App.confFileName));
 		Assert.True(File.Exists(Application.persistentDataPath + "/share_icon.png"));
 		Assert.Equal("30", Server.GetBind("start_chip"));
 		Assert.Equal("jp", User.languageDir);
@@ -118,16 +129,19 @@ public class FrameworkTests
 		sm.StartCoroutine(sm.GetNowTimeFormat());
 		Host.Run(0.2f);
 		Assert.InRange((DateTime.Now - DateTime.ParseExact(sm.time, "yyyy/MM/dd HH:mm:ss", CultureInfo.InvariantCulture)).TotalSeconds, 0, 5);
-		// 数字でない返事
+		// 数字でない返事、つながらないとき
 		string t = Server.AMS_TIME;
-		Server.AMS_TIME = Server.APP_ROOT + "/in_game_const.txt";
-		try {
-			sm.StartCoroutine(sm.GetNowTime(r => told = r));
-			Host.Run(0.2f);
-		} finally {
-			Server.AMS_TIME = t;
+		foreach (string url in new[] { Server.APP_ROOT + "/in_game_const.txt", "http://127.0.0.1:1/time.php" }) {
+			told = null;
+			Server.AMS_TIME = url;
+			try {
+				sm.StartCoroutine(sm.GetNowTime(r => told = r));
+				Host.Run(0.2f);
+			} finally {
+				Server.AMS_TIME = t;
+			}
+			Assert.False(told);
 		}
-		Assert.False(told);
 	}
 
 	[Fact]
@@ -142,6 +156,18 @@ public class FrameworkTests
 			Host.Run(0.2f);
 			Assert.Contains("tracking_id=" + id, rec.Forms[0]);
 		}
+		// iOS: Java側に触れず、IDは OnGetIDFA で届く
+		Application.platform = RuntimePlatform.IPhonePlayer;
+		try {
+			TestGame.Boot();
+			Host.Send("IDManager", "OnGetIDFA", "idfa-1");
+			Host.Run(0.2f);
+		} finally {
+			Application.platform = RuntimePlatform.Android;
+		}
+		Assert.False(TestGame.Logged("not on Android"));
+		Assert.True(TestGame.Logged("tracking|30|0|"));
+		Assert.Equal("idfa-1", IDManager.instance.trackingID);
 	}
 
 	[Fact]

@@ -2,8 +2,8 @@
  * Shows Chartboost interstitial and rewarded video ads only after the game server has initialized
  * and its bind settings allow them, and reports completed rewarded videos back to the server. A
  * single persistent instance subscribes to every SDK event in OnEnable and removes them in
- * OnDisable. Start sets SDK options and, if the SDK is already initialized, launches Init, which
- * pre-caches the rewarded video and selected interstitials. The show coroutines also wait for
+ * OnDisable. Start sets SDK options and, if the SDK is already initialized, launches Init (else
+ * didInitialize does), which pre-caches the rewarded video and selected interstitials. The show coroutines also wait for
  * isInited, which only the didInitialize callback sets. They then raise a loading indicator that
  * the fail, dismiss, close and click callbacks hide again.
  */
@@ -117,9 +117,9 @@ public class AD_Chartboost : MonoBehaviour
     
     	Debug.Log("Is Initialized: " + ChartboostSDK.Chartboost.isInitialized());
     
-    	// If the SDK is not initialized at this point, Init is never started, so nothing is
-    	// pre-cached from here.
-    	if(!ChartboostSDK.Chartboost.isInitialized()) {
+    	// If the SDK is not initialized at this point, or didInitialize has already started Init,
+    	// Init is left to didInitialize.
+    	if(!ChartboostSDK.Chartboost.isInitialized() || isInited) {
     		return;
     	}
 
@@ -240,6 +240,7 @@ public class AD_Chartboost : MonoBehaviour
 	/// </summary>
 	void didInitialize( bool status ) {
 		Debug.Log( string.Format( "didInitialize: {0}", status ) );
+        if (!isInited) StartCoroutine( Init() );
         isInited = true;
 	}
 

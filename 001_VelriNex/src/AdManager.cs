@@ -422,6 +422,12 @@ public class AdManager : MonoBehaviour, IRecieverMessage
                 // Waits for the old banner to go and for a further half second; HideBanner resets
                 // oldShowBannerID to NONE before it is set here.
                 yield return StartCoroutine(HideBanner());
+                // A PauseShowingBanner during the wait ends the roll without showing a banner.
+                if (!isShowBanner)
+                {
+                    isBannerChangeTransaction = false;
+                    yield break;
+                }
 
                 oldShowBannerID = nowShowBannerID;
 
@@ -440,6 +446,11 @@ public class AdManager : MonoBehaviour, IRecieverMessage
             if (nowShowBannerID != oldShowBannerID)
             {
                 yield return StartCoroutine(HideBanner());
+                if (!isShowBanner)
+                {
+                    isBannerChangeTransaction = false;
+                    yield break;
+                }
 
                 oldShowBannerID = nowShowBannerID;
 
@@ -457,6 +468,11 @@ public class AdManager : MonoBehaviour, IRecieverMessage
             if (nowShowBannerID != oldShowBannerID)
             {
                 yield return StartCoroutine(HideBanner());
+                if (!isShowBanner)
+                {
+                    isBannerChangeTransaction = false;
+                    yield break;
+                }
 
                 oldShowBannerID = nowShowBannerID;
                 yield return StartCoroutine(AD_AMoAdManager.ins.ShowWebviewBanner());
@@ -475,6 +491,11 @@ public class AdManager : MonoBehaviour, IRecieverMessage
                 if (nowShowBannerID != oldShowBannerID)
                 {
                     yield return StartCoroutine(HideBanner());
+                    if (!isShowBanner)
+                    {
+                        isBannerChangeTransaction = false;
+                        yield break;
+                    }
 
 
                     oldShowBannerID = nowShowBannerID;

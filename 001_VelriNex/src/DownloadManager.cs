@@ -134,7 +134,7 @@ public class DownloadManager : MonoBehaviour
             Debug.LogError("Failed Load " + dq.type + ":" + dq.assetBundleName + "/" + dq.assetName);
             return;
         }
-        var tex2D = new Texture2D(16, 16, TextureFormat.ATC_RGBA8, false);
+        var tex2D = new Texture2D(16, 16, TextureFormat.RGBA32, false);
         tex2D.LoadImage(System.IO.File.ReadAllBytes(path));
         tex2D.filterMode = FilterMode.Trilinear;
 

@@ -117,6 +117,12 @@ public class IDManager : MonoBehaviour
             Debug.Log(res);
         };
 
+        // Android 以外では広告IDは OnGetIDFA で届く
+        if (Application.platform != RuntimePlatform.Android)
+        {
+            StartCoroutine(Init());
+            return;
+        }
 
         AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");

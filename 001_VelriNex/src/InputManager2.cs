@@ -45,19 +45,19 @@ public class InputManager2 : MonoBehaviour
                 {
                     if (obj != null)
                     {
-                        if (obj.transform.position.z <= hit[i].transform.localPosition.z)
+                        if (obj.transform.position.z <= hit[i].transform.position.z)
                         {
                             continue;
                         }
                     }
                     obj = hit[i].collider.gameObject;
-                    if (obj)
-                    {
-                        if(OnButtonDown != null)
-                        {
-                            OnButtonDown(obj);
-                        }
-                    }
+                }
+            }
+            if (obj)
+            {
+                if(OnButtonDown != null)
+                {
+                    OnButtonDown(obj);
                 }
             }
 

@@ -59,6 +59,7 @@ public class InputManager3D : MonoBehaviour {
 			if (ObjAtDown != null) {
 				if (ObjAtDown == ObjAtPusing)
 					targetController.SendMessage ("OnReceive", ObjAtDown.name);
+				pushTimer = Time.realtimeSinceStartup + pushInterval;
 			}
 		}
 
@@ -68,7 +69,7 @@ public class InputManager3D : MonoBehaviour {
 			hits = Physics.RaycastAll (ray, RAYCAST_RANGE);
 			for (int i = 0; i < hits.Length; i++){
 				if(hits[i].collider != null && ObjAtDown!=null){
-					if(ObjAtDown.transform.position.z <= hits[i].transform.localPosition.z){
+					if(ObjAtDown.transform.position.z <= hits[i].transform.position.z){
 						continue;
 					}
 				}
@@ -84,9 +85,10 @@ public class InputManager3D : MonoBehaviour {
 		if (Input.GetMouseButton (0)) {	//Pushing
 			ray = targetCam.ScreenPointToRay (Input.mousePosition);
 			hits = Physics.RaycastAll(ray, RAYCAST_RANGE);
+			ObjAtPusing = null;
 			for (int i = 0; i < hits.Length; i++){
 				if(hits[i].collider != null && ObjAtPusing!=null){
-					if(ObjAtPusing.transform.position.z <= hits[i].transform.localPosition.z){
+					if(ObjAtPusing.transform.position.z <= hits[i].transform.position.z){
 						continue;
 					}
 				}
@@ -103,7 +105,7 @@ public class InputManager3D : MonoBehaviour {
 			hits = Physics.RaycastAll(ray, RAYCAST_RANGE);
 			for (int i = 0; i < hits.Length; i++){
 				if(hits[i].collider != null && ObjAtUp!=null){
-					if(ObjAtUp.transform.position.z <= hits[i].transform.localPosition.z){
+					if(ObjAtUp.transform.position.z <= hits[i].transform.position.z){
 						continue;
 					}
 				}

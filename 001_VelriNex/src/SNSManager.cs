@@ -472,7 +472,7 @@ public class SNSManager : MonoBehaviour
 				intent.Call<AndroidJavaObject>("putExtra", "android.intent.extra.STREAM", uri.CallStatic<AndroidJavaObject>("fromFile", file));
 			}
 			AndroidJavaObject chooser = intent.CallStatic<AndroidJavaObject>("createChooser", intent, "");
-			chooser.Call<AndroidJavaObject>("putExtra", "android.intent.extra.EXTRA_INITIAL_INTENTS", intent);
+			chooser.Call<AndroidJavaObject>("putExtra", "android.intent.extra.INITIAL_INTENTS", new AndroidJavaObject[] { intent });
 
 			// Activityクラスにキャッシュあるか
 			if (activity == null)

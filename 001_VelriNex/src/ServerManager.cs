@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Security.Cryptography;
+using System.Globalization;
 
 
 
@@ -301,7 +302,7 @@ public class ServerManager : MonoBehaviour
 			}
 			
 			float value = 0f;
-			float.TryParse(astr[1], out value);
+			float.TryParse(astr[1], NumberStyles.Float, CultureInfo.InvariantCulture, out value);
 			VelriNex.App.num.Add(astr[0], value);
 		}
 	}
@@ -454,6 +455,10 @@ public class ServerManager : MonoBehaviour
 		csEncrypt.FlushFinalBlock(); 
 		
 		byte[] xOut = msEncrypt.ToArray();
+		
+		csEncrypt.Dispose();
+		encryptor.Dispose();
+		rj.Clear();
 		
 		return Convert.ToBase64String(xOut);
 	}
@@ -842,7 +847,10 @@ public class ServerManager : MonoBehaviour
 			// エラー判定
 			if(www.error != null) 
 			{
-
+				if(callback != null)
+				{
+					callback(false);
+				}
 				yield break;
 			}
 			

@@ -60,6 +60,7 @@ public class SoundManager : MonoBehaviour
 				if(clips[path] == null)
 				{
 					Debug.Log("読み込み中:" + path);
+					return;
 				}
 				else
 				{
@@ -94,7 +95,7 @@ public class SoundManager : MonoBehaviour
 			// エラー判定
 			if(www.error != null) 
 			{
-				
+				clips.Remove(path);
 				Debug.Log(www.error);
 			}
 			else

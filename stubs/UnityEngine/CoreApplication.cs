@@ -1,4 +1,4 @@
-// Stand-in for Unity's Application: data paths, language, reachability, LoadLevel, OpenURL, Quit (engine not available here)
+// Stand-in for Unity's Application: data paths, language, platform, reachability, LoadLevel, OpenURL, Quit (engine not available here)
 using System;
 using System.IO;
 
@@ -13,6 +13,8 @@ namespace UnityEngine
 		public static SystemLanguage systemLanguage { get; set; }
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 		public static string loadedLevelName { get; internal set; }
+		// the phone is Android; a test may set another platform
+		public static RuntimePlatform platform { get; set; }
 
 		static Application()
 		{
@@ -40,6 +42,8 @@ namespace UnityEngine
 		Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish,
 		Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown
 	}
+
+	public enum RuntimePlatform { Android, IPhonePlayer }
 
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 }

@@ -12,6 +12,8 @@ namespace UnityEngine
 
 		public AndroidJavaObject(string className, params object[] args)
 		{
+			// off Android there is no Java side
+			if (Application.platform != RuntimePlatform.Android) throw new NotSupportedException("AndroidJavaObject: not on Android");
 			cls = className;
 			if (className == "java.io.File") text = (string)args[0];
 		}

@@ -5,6 +5,8 @@ namespace UnityEngine
 {
 	public static class Debug
 	{
+		// the phone runs a release build
+		public static bool isDebugBuild { get { return false; } }
 		public static void Log(object message) { Write(message); }
 		public static void LogError(object message) { Write(message); }
 		static void Write(object message)

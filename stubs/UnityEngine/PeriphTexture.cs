@@ -5,7 +5,7 @@ using SD = System.Drawing;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { ATC_RGBA8 = 36 }
+	public enum TextureFormat { RGBA32 = 4 }
 	public enum FilterMode { Point, Bilinear, Trilinear }
 	public enum SpriteMeshType { FullRect, Tight }
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace VelriNex
@@ -208,14 +209,14 @@ namespace VelriNex
                 enemyEvo = 0;
                 int.TryParse(v[7], out enemyEvo);
                 enemyDamage = 0;
-                float.TryParse(v[9], out enemyDamage);
+                float.TryParse(v[9], NumberStyles.Float, CultureInfo.InvariantCulture, out enemyDamage);
                 enemySpeed = 0;
-                float.TryParse(v[10], out enemySpeed);
+                float.TryParse(v[10], NumberStyles.Float, CultureInfo.InvariantCulture, out enemySpeed);
 
                 enemyAppearMin = 0;
-                float.TryParse(v[11], out enemyAppearMin);
+                float.TryParse(v[11], NumberStyles.Float, CultureInfo.InvariantCulture, out enemyAppearMin);
                 enemyAppearMax = 0;
-                float.TryParse(v[12], out enemyAppearMax);
+                float.TryParse(v[12], NumberStyles.Float, CultureInfo.InvariantCulture, out enemyAppearMax);
             }
             playerHP = charaSpeed[0];
         }
@@ -224,7 +225,7 @@ namespace VelriNex
             confPath = Application.persistentDataPath + "/" + confFileName;
 
             // 開発中のみ削除するように設計
-            if (File.Exists(confPath))
+            if (Debug.isDebugBuild && File.Exists(confPath))
             {
                 File.Delete(confPath);
             }

@@ -64,10 +64,10 @@ namespace VelriNex
 
         public static double GetEnemyHP(long floor)
         {
-            int bossFloor = 50;
-            int.TryParse(Server.GetBind("special_boss_floor"), out bossFloor);
-            int bossLevel = 15;
-            int.TryParse(Server.GetBind("special_boss_level"), out bossLevel);
+            int bossFloor;
+            if (!int.TryParse(Server.GetBind("special_boss_floor"), out bossFloor)) bossFloor = 50;
+            int bossLevel;
+            if (!int.TryParse(Server.GetBind("special_boss_level"), out bossLevel)) bossLevel = 15;
 
             double num = 0;
             long tmp = floor;
@@ -91,7 +91,7 @@ namespace VelriNex
             else
             {
                 // 区間２
-                num = App.num["enemy_hp_interval"] * Math.Pow(App.num["enemy_hp_growthB"], tmp2) * Math.Pow(App.num["enemy_hp_growthC"], tmp - tmp2);
+                num = App.num["enemy_hp_scale"] * Math.Pow(App.num["enemy_hp_growthB"], tmp2) * Math.Pow(App.num["enemy_hp_growthC"], tmp - tmp2);
             }
             // ランダム値
             num = num + (num * UnityEngine.Random.Range(App.num["enemy_hp_r_a"], App.num["enemy_hp_r_b"]));

@@ -89,7 +89,7 @@ namespace VelriNex
 		}
 		public static Sprite ImageToSprite(byte[] bytes , Vector2 pivot)
         {
-            tex = new Texture2D(16, 16, TextureFormat.ATC_RGBA8, false);
+            tex = new Texture2D(16, 16, TextureFormat.RGBA32, false);
 			tex.LoadImage(bytes);
 			tex.filterMode = FilterMode.Trilinear;
 			return Sprite.Create(tex , new Rect( 0f , 0f , tex.width , tex.height ) , pivot , 1f );
@@ -110,6 +110,8 @@ namespace VelriNex
 			}
 			if(sprites.ContainsKey(key))
 			{
+				GameObject.Destroy(sprites[key].texture);
+				GameObject.Destroy(sprites[key]);
 				sprites[key] = ImageToSprite(File.ReadAllBytes(path) , pivot);
 			} else {
 				sprites.Add(key , ImageToSprite(File.ReadAllBytes(path) , pivot));
