@@ -100,6 +100,13 @@ public class BattleTests
 		Hold("Tap", 0.3f);
 		Assert.True(App.tapCnt > taps);
 		Assert.Equal(hp - (App.tapCnt - taps) * (float)App.charaSpeed[1], ev.enemyStatusList[other].hp, 3);
+		// a chosen target that dies is let go at once, not hit again while it falls
+		ev.enemyStatusList[other].hp = 0.5f;
+		Host.Point(TestGame.Find("Tap"));
+		Host.Press();
+		Assert.True(Host.RunUntil(() => ev.enemyStatusList[other].animStatus == EnemyView.ANIM_STATUS.DESTROY, 1));
+		Assert.NotEqual(other, ev.aimID);
+		Host.Release();
 		// the special attack waits for its cooldown, then hits every enemy
 		App.spAttackTimer = 5;
 		Hold("SPAttack", 0.3f);

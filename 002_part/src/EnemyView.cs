@@ -153,7 +153,7 @@ public class EnemyView : MonoBehaviour {
 		}
 		else
 		{
-			if (aimID == NOT_FOUND || enemyObjs[aimID] == null)
+			if (aimID == NOT_FOUND || enemyObjs[aimID] == null || enemyStatusList[aimID].animStatus == ANIM_STATUS.DESTROY)
 			{
 				aimID = NOT_FOUND;
 				isTargetChanging = false;
@@ -253,7 +253,7 @@ public class EnemyView : MonoBehaviour {
 		}
 		else
 		{
-			if (aimID == NOT_FOUND || enemyObjs[aimID] == null)
+			if (aimID == NOT_FOUND || enemyObjs[aimID] == null || enemyStatusList[aimID].animStatus == ANIM_STATUS.DESTROY)
 			{
 				aimID = NOT_FOUND;
 				isTargetChanging = false;
