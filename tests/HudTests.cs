@@ -27,8 +27,10 @@ public class HudTests : IDisposable
 		Assert.False(Get<Button>(Stories + "bt_story_2").interactable);
 		Assert.Contains("タップ回数:7", Get<Text>("HistoryCanvas/StatusRightText").text);
 		App.cntLookedStory[2] = 1;
+		App.tapCnt = 8;
 		Host.Frame();
 		Assert.True(Get<Button>(Stories + "bt_story_2").interactable);
+		Assert.Contains("タップ回数:8", Get<Text>("HistoryCanvas/StatusRightText").text);
 
 		TestGame.Tap(Stories + "bt_story_1");
 		Assert.Equal("StoryModeScene", App.sceneName);

@@ -17,6 +17,7 @@ public class StatusRightText : MonoBehaviour {
     }
 
 	void Update () {
+		string textR = this.textR; // 毎フレーム元の文から置き換える
 		textR = textR.Replace("%ruikeiProd%", NumberUtility.FormatUnit(App.ruikeiProd, 2));
 		textR = textR.Replace("%highProd%", NumberUtility.FormatUnit(App.highProd, 2));
 
