@@ -200,6 +200,12 @@ public class ShopTests : IDisposable
 		Assert.True(TestGame.Find(Items + "FreeNoah").activeSelf);
 		Assert.False(TestGame.Find(Items + "Sale").activeSelf);
 		Assert.False(TestGame.Find(Items + "Review").activeSelf);
+		// locked again, the wall's button hides; unlocked, it is back
+		PlayerPrefs.SetInt("unlock_use_chara_buy", 0);
+		Host.Frame();
+		Assert.False(Get<Button>(Items + "FreeNoah").enabled);
+		PlayerPrefs.SetInt("unlock_use_chara_buy", 1);
+		Host.Frame();
 		TestGame.Tap(Items + "FreeNoah");
 		Assert.NotNull(Host.Find("FreePopup"));
 	}

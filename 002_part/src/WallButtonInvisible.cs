@@ -18,10 +18,18 @@ public class WallButtonInvisible : MonoBehaviour {
 
 	void Update () {
 	    if (Server.GetBind("admode_wall") == "1" && ReviewManager.instance.InvisibleWallButton()) {
-		gameObject.SetActive(true);
+		SetVisible(true);
 	    }
 	    else {
-		gameObject.SetActive(false);
+		SetVisible(false);
 	    }
+	}
+
+	// GameObject ごと止めると Update も止まり戻せないので、表示と当たりだけを切り替える
+	void SetVisible(bool isVisible) {
+	    if (sr != null) sr.enabled = isVisible;
+	    if (bc != null) bc.enabled = isVisible;
+	    if (uiImage != null) uiImage.enabled = isVisible;
+	    if (btButton != null) btButton.enabled = isVisible;
 	}
 }
