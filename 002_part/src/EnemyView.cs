@@ -338,7 +338,7 @@ public class EnemyView : MonoBehaviour {
 		}
 		while(enemyObjs[aimID] == null && cnt < enemyObjs.Length);
 		
-		if (cnt == enemyObjs.Length)
+		if (enemyObjs[aimID] == null)
 		{
 			aimID = NOT_FOUND;
 			return;
