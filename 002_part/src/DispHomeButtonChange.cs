@@ -14,7 +14,7 @@ public class DispHomeButtonChange : MonoBehaviour {
 			sr.sprite = sprites[1];
 		}
 		else {
-			sr.sprite = sprites[1];
+			sr.sprite = sprites[0];
 		}
 	}
 }
