@@ -36,7 +36,7 @@ public class CharaPopupMes : MonoBehaviour {
 			sb.AppendLine( title[evo] );
 
 			if (VelriNex.App.charaNum[VelriNex.App.selectPopupCharaID] == -1) {
-				nowEvo = VelriNex.App.JudgeCharaEvo( VelriNex.App.selectPopupCharaID );
+				nowEvo = VelriNex.App.JudgeCharaEvo( VelriNex.App.selectPopupCharaID-1 );
 
 				switch (nowEvo) {
 				case "":
