@@ -28,7 +28,7 @@ public class DamageDispNum : MonoBehaviour {
 			vy *= ay;
 			transform.localPosition = new Vector3( pos.x , pos.y + Time.deltaTime * vy , pos.z);
 
-			uiText.color = new Color( uiText.color.r , uiText.color.g , uiText.color.b , timer / 2.0f);
+			uiText.color = new Color( uiText.color.r , uiText.color.g , uiText.color.b , timer / 1.0f);
 	   } else {
 		   gameObject.SetActive( false );
 	   }
