@@ -622,7 +622,7 @@ public class InputManager : MonoBehaviour {
 			if (-1 == charaMax) {
 				charaMax = int.MaxValue;
 			}
-			if (selectCharaNum >= 0 && selectCharaNum <= charaMax) {
+			if (selectCharaNum >= 0 && selectCharaNum < charaMax) {
 				double buyPrice = 0;
 				double selectCharaDamage = 0;
 				
