@@ -1610,8 +1610,10 @@ public class InputManager : MonoBehaviour {
 
 
 
-		int cntMax = 5;
-		int.TryParse (Server.GetBind ("trans_interstitial_cnt"), out cntMax);
+		int cntMax;
+		if (!int.TryParse (Server.GetBind ("trans_interstitial_cnt"), out cntMax)) {
+			cntMax = 5;
+		}
 		if (adCounterOnFooterButton >= cntMax) {
 
 			
