@@ -1124,18 +1124,21 @@ public class InputManager : MonoBehaviour {
 		// シェアしていない場合は投稿する
 		if (objname == "share_01") {
 			StartCoroutine (PopupShare( (res2) => {
+				if (!res2) return;
 				App.isPostBoost = true;
 				SNSManager.instance.PostToFacebook(App.Rep(Server.GetBind("share_text_" + User.languageFile)), Server.GetBind ("share_url"), Application.persistentDataPath + "/popup.png");
 			}));
 			
 		} else if (objname == "share_02") {
 			StartCoroutine (PopupShare( (res2) => {
+				if (!res2) return;
 				App.isPostBoost = true;
 				SNSManager.instance.PostToTwitter(App.Rep(Server.GetBind("share_text_" + User.languageFile)), Server.GetBind ("share_url"), Application.persistentDataPath + "/popup.png");	
 			}));
 			
 		} else if (objname == "share_03") {
 			StartCoroutine (PopupShare( (res2) => {
+				if (!res2) return;
 				App.isPostBoost = true;
 				SNSManager.instance.PostToLINE(App.Rep(Server.GetBind("share_line_text_" + User.languageFile)), Server.GetBind ("share_url"), Application.persistentDataPath + "/popup.png");	
 			}));
@@ -1206,18 +1209,21 @@ public class InputManager : MonoBehaviour {
 		// シェアしていない場合は投稿する
 		if (objname == "share_01") {
 			StartCoroutine (PopupShare( (res2) => {
+				if (!res2) return;
 				App.isPostBoost = true;
 				SNSManager.instance.PostToFacebook (App.Rep (Server.GetBind ("share_text_" + User.languageFile)), Server.GetBind ("share_url"), Application.persistentDataPath + "/popup.png");
 			}));
 			
 		} else if (objname == "share_02") {
 			StartCoroutine (PopupShare( (res2) => {
+				if (!res2) return;
 				App.isPostBoost = true;
 				SNSManager.instance.PostToTwitter (App.Rep (Server.GetBind ("share_text_" + User.languageFile)), Server.GetBind ("share_url"), Application.persistentDataPath + "/popup.png");
 			}));
 			
 		} else if (objname == "share_03") {
 			StartCoroutine (PopupShare( (res2) => {
+				if (!res2) return;
 				App.isPostBoost = true;
 				SNSManager.instance.PostToLINE (App.Rep (Server.GetBind ("share_line_text_" + User.languageFile)), Server.GetBind ("share_url"), Application.persistentDataPath + "/popup.png");
 			}));
