@@ -280,6 +280,7 @@ public class InputManager : MonoBehaviour {
 				objname = obj.name;
 
 				if(obj.transform.parent == null) {
+					obj = null;
 					return;
 				}
 
@@ -367,6 +368,7 @@ public class InputManager : MonoBehaviour {
 					multiName[i] = multi[i].name;
 					
 					if (multi[i].transform.parent == null) {
+						multi[i] = null;
 						continue;
 					}
 					multiRoot[i] = multi[i].transform.parent.gameObject;
