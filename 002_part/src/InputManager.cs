@@ -280,6 +280,7 @@ public class InputManager : MonoBehaviour {
 				objname = obj.name;
 
 				if(obj.transform.parent == null) {
+					obj = null;
 					return;
 				}
 
@@ -367,6 +368,7 @@ public class InputManager : MonoBehaviour {
 					multiName[i] = multi[i].name;
 					
 					if (multi[i].transform.parent == null) {
+						multi[i] = null;
 						continue;
 					}
 					multiRoot[i] = multi[i].transform.parent.gameObject;
@@ -622,7 +624,7 @@ public class InputManager : MonoBehaviour {
 			if (-1 == charaMax) {
 				charaMax = int.MaxValue;
 			}
-			if (selectCharaNum >= 0 && selectCharaNum <= charaMax) {
+			if (selectCharaNum >= 0 && selectCharaNum < charaMax) {
 				double buyPrice = 0;
 				double selectCharaDamage = 0;
 				
@@ -1124,18 +1126,21 @@ public class InputManager : MonoBehaviour {
 		// シェアしていない場合は投稿する
 		if (objname == "share_01") {
 			StartCoroutine (PopupShare( (res2) => {
+				if (!res2) return;
 				App.isPostBoost = true;
 				SNSManager.instance.PostToFacebook(App.Rep(Server.GetBind("share_text_" + User.languageFile)), Server.GetBind ("share_url"), Application.persistentDataPath + "/popup.png");
 			}));
 			
 		} else if (objname == "share_02") {
 			StartCoroutine (PopupShare( (res2) => {
+				if (!res2) return;
 				App.isPostBoost = true;
 				SNSManager.instance.PostToTwitter(App.Rep(Server.GetBind("share_text_" + User.languageFile)), Server.GetBind ("share_url"), Application.persistentDataPath + "/popup.png");	
 			}));
 			
 		} else if (objname == "share_03") {
 			StartCoroutine (PopupShare( (res2) => {
+				if (!res2) return;
 				App.isPostBoost = true;
 				SNSManager.instance.PostToLINE(App.Rep(Server.GetBind("share_line_text_" + User.languageFile)), Server.GetBind ("share_url"), Application.persistentDataPath + "/popup.png");	
 			}));
@@ -1206,18 +1211,21 @@ public class InputManager : MonoBehaviour {
 		// シェアしていない場合は投稿する
 		if (objname == "share_01") {
 			StartCoroutine (PopupShare( (res2) => {
+				if (!res2) return;
 				App.isPostBoost = true;
 				SNSManager.instance.PostToFacebook (App.Rep (Server.GetBind ("share_text_" + User.languageFile)), Server.GetBind ("share_url"), Application.persistentDataPath + "/popup.png");
 			}));
 			
 		} else if (objname == "share_02") {
 			StartCoroutine (PopupShare( (res2) => {
+				if (!res2) return;
 				App.isPostBoost = true;
 				SNSManager.instance.PostToTwitter (App.Rep (Server.GetBind ("share_text_" + User.languageFile)), Server.GetBind ("share_url"), Application.persistentDataPath + "/popup.png");
 			}));
 			
 		} else if (objname == "share_03") {
 			StartCoroutine (PopupShare( (res2) => {
+				if (!res2) return;
 				App.isPostBoost = true;
 				SNSManager.instance.PostToLINE (App.Rep (Server.GetBind ("share_line_text_" + User.languageFile)), Server.GetBind ("share_url"), Application.persistentDataPath + "/popup.png");
 			}));
@@ -1610,8 +1618,10 @@ public class InputManager : MonoBehaviour {
 
 
 
-		int cntMax = 5;
-		int.TryParse (Server.GetBind ("trans_interstitial_cnt"), out cntMax);
+		int cntMax;
+		if (!int.TryParse (Server.GetBind ("trans_interstitial_cnt"), out cntMax)) {
+			cntMax = 5;
+		}
 		if (adCounterOnFooterButton >= cntMax) {
 
 			
