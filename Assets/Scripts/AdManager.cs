@@ -160,9 +160,9 @@ public class AdManager : MonoBehaviour, IRecieverMessage
                 }
                 // An entry without '-' or with a non-number makes int.Parse throw, which stops
                 // Init before the network waits and the start interstitial.
-                var parse2 = parse[i].Split('-');
-                autoProdRange[i * 2] = int.Parse(parse2[0]);
-                autoProdRange[i * 2 + 1] = int.Parse(parse2[1]);
+                var bounds = parse[i].Split('-');
+                autoProdRange[i * 2] = int.Parse(bounds[0]);
+                autoProdRange[i * 2 + 1] = int.Parse(bounds[1]);
             }
         }
 
@@ -559,18 +559,18 @@ public class AdManager : MonoBehaviour, IRecieverMessage
         float rateAdMobInter = 0;
         float rateAMoAdInter = 0;
         float rateAMoAdWebviewInter = 0;
-        float rateNoahInter = 0;
+        float rateChartboostInter = 0;
 
         float.TryParse(Server.GetBind(string.Format(INTER_RATE_KEY, User.languageFile, rateKey, "admob")), out rateAdMobInter);
         float.TryParse(Server.GetBind(string.Format(INTER_RATE_KEY, User.languageFile, rateKey, "amoad")), out rateAMoAdInter);
         float.TryParse(Server.GetBind(string.Format(INTER_RATE_KEY, User.languageFile, rateKey, "amoad_webview")), out rateAMoAdWebviewInter);
-        // The fourth weight, kept in rateNoahInter, is read under the chartboost name and selects
+        // The fourth weight, kept in rateChartboostInter, is read under the chartboost name and selects
         // AD_Chartboost below.
-        float.TryParse(Server.GetBind(string.Format(INTER_RATE_KEY, User.languageFile, rateKey, "chartboost")), out rateNoahInter);
+        float.TryParse(Server.GetBind(string.Format(INTER_RATE_KEY, User.languageFile, rateKey, "chartboost")), out rateChartboostInter);
 
         // Weights 40, 20, 0 and 40 give a roll over [0, 100]: 30 picks AD_AdMob, 50 AMoAd, 70
         // AD_Chartboost. A total of 0 gives a roll of 0, which falls to the final else.
-        float rnd = UnityEngine.Random.Range(0, rateAdMobInter + rateAMoAdInter + rateAMoAdWebviewInter + rateNoahInter);
+        float rnd = UnityEngine.Random.Range(0, rateAdMobInter + rateAMoAdInter + rateAMoAdWebviewInter + rateChartboostInter);
 
         // Every path from here starts the one-second window that hides banners and blocks further
         // interstitials.
@@ -595,7 +595,7 @@ public class AdManager : MonoBehaviour, IRecieverMessage
 
             StartCoroutine(AD_AMoAdManager.ins.ShowWebviewInterstitial());
         }
-        else if (rateAdMobInter + rateAMoAdInter + rateAMoAdWebviewInter <= rnd && rnd < rateAdMobInter + rateAMoAdInter + rateAMoAdWebviewInter + rateNoahInter)
+        else if (rateAdMobInter + rateAMoAdInter + rateAMoAdWebviewInter <= rnd && rnd < rateAdMobInter + rateAMoAdInter + rateAMoAdWebviewInter + rateChartboostInter)
         {
             Debug.Log("chartboost inter");
 
