@@ -14,9 +14,9 @@ using VelriNex;
 public class CARewardManager: MonoBehaviour
 {
     /// <summary>
-    /// After Destroy, Unity's null check treats w as null, so OnOpen can create a new view.
+    /// After Destroy, Unity's null check treats webView as null, so OnOpen can create a new view.
     /// </summary>
-    private WebViewObject w;
+    private WebViewObject webView;
     public GameObject Obj_BackApp;
     private string objectName = "CARewardManager";
 
@@ -46,7 +46,7 @@ public class CARewardManager: MonoBehaviour
         PlayerPrefs.SetInt("car", 1);
 
         // The 'car' flag is set even when a view is already open and the method returns here.
-        if (w != null)
+        if (webView != null)
             return;
 
         if(AdManager.ins != null)
@@ -80,18 +80,18 @@ public class CARewardManager: MonoBehaviour
 
         Obj_BackApp.SetActive(true);
 
-        w = new GameObject("WebViewObject").AddComponent<WebViewObject>();
-        DontDestroyOnLoad(w);
+        webView = new GameObject("WebViewObject").AddComponent<WebViewObject>();
+        DontDestroyOnLoad(webView);
 
         // Messages from the page are ignored.
-        w.Init((string msg) =>
+        webView.Init((string msg) =>
         {
             return;
         } , false, null);
 
-        w.SetVisibility(true);
-        w.SetMargins(0, 80, 0, 0);
-        w.LoadURL(URL_HTTP + URL_ROOT + URL_DIR + MEDID + "/" + SID + "/index.php?user_id=" + ID + "&crypt=" + CRYPT , "ca");
+        webView.SetVisibility(true);
+        webView.SetMargins(0, 80, 0, 0);
+        webView.LoadURL(URL_HTTP + URL_ROOT + URL_DIR + MEDID + "/" + SID + "/index.php?user_id=" + ID + "&crypt=" + CRYPT , "ca");
     }
 
     public void OnClose()
@@ -103,9 +103,9 @@ public class CARewardManager: MonoBehaviour
         });
 
         Obj_BackApp.SetActive(false);
-        if (w != null)
+        if (webView != null)
         {
-            Destroy(w.gameObject);
+            Destroy(webView.gameObject);
         }
     }
 
@@ -118,14 +118,14 @@ public class CARewardManager: MonoBehaviour
         if(pauseStatus)
         {
             Obj_BackApp.SetActive(false);
-            if (w != null)
+            if (webView != null)
             {
                 ServerManager.instance.ChipAPI("car", 0, (bool res) =>
                 {
                     return;
                 });
 
-                Destroy(w.gameObject);
+                Destroy(webView.gameObject);
             }
         }
         else
