@@ -68,8 +68,7 @@ public class CARewardManager: MonoBehaviour
         SHA1 sha1 = new SHA1CryptoServiceProvider();
         UTF8Encoding enc =  new UTF8Encoding();
 
-        byte[] bytes = enc.GetBytes(ID + API);
-        byte[] bytes_sha1_in = sha1.ComputeHash(bytes);
+        byte[] bytes_sha1_in = sha1.ComputeHash(enc.GetBytes(ID + API));
 
         StringBuilder sb = new StringBuilder();
         for (int i = 0; i < bytes_sha1_in.Length; i++)
