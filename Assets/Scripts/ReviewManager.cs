@@ -163,9 +163,9 @@ public class ReviewManager : MonoBehaviour {
 		if( ! isInit ) { Debug.LogError("初期化する前に呼ばれています."); }
 		string[] stages = review_or_mailto_stage.Split("|"[0]);
 		foreach(string s in stages){
-			int ss;
-			int.TryParse(s, out ss);
-			if (ss == stage){
+			int stageNo;
+			int.TryParse(s, out stageNo);
+			if (stageNo == stage){
 				Unlock("use_stage");
 			}
 		}
@@ -176,11 +176,11 @@ public class ReviewManager : MonoBehaviour {
 		string[] charas = review_or_mailto_chara.Split("|"[0]);
 		foreach(string s in charas){
 			if (s.Split("/"[0]).Length < 2) continue;
-			int ss, ss2;
-			int.TryParse(s.Split("/"[0])[0], out ss);
-			int.TryParse(s.Split("/"[0])[1], out ss2);
+			int charaID, charaNum;
+			int.TryParse(s.Split("/"[0])[0], out charaID);
+			int.TryParse(s.Split("/"[0])[1], out charaNum);
 			
-			if (ss == id && ss2 == num){
+			if (charaID == id && charaNum == num){
 				Unlock("use_chara_buy");
 			}
 		}
