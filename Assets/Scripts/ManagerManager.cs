@@ -37,7 +37,7 @@ public class ManagerManager : MonoBehaviour {
 		if (AD_Chartboost.instance == null){
 			obj = new GameObject();
 			obj.transform.SetParent( this.transform );
-			AD_Chartboost cbm = obj.AddComponent<AD_Chartboost>();
+			obj.AddComponent<AD_Chartboost>();
 		}
 
 		//AD_NoahManager
@@ -156,7 +156,7 @@ public class ManagerManager : MonoBehaviour {
 			obj = new GameObject();
 			obj.transform.SetParent( this.transform );
 			obj.AddComponent<OpenIABEventManager>();
-			InAppBillingManager iab = obj.AddComponent<InAppBillingManager>();
+			obj.AddComponent<InAppBillingManager>();
 		}
 
 		yield return new WaitForSeconds(WAIT_TIME);
