@@ -44,17 +44,17 @@ namespace VelriNex {
 			string fileConf = bind["language_file"];
 			string dirConf  = bind["language_dir"];
 			string[] split  = langConf.Split("|"[0]);
-			int langDictum = 0;
-			for (langDictum=0; langDictum < split.Length; langDictum++){
-				if (User.language == split[langDictum]){
+			int langIndex = 0;
+			for (langIndex=0; langIndex < split.Length; langIndex++){
+				if (User.language == split[langIndex]){
 					break;
 				}
 			}
-			if (langDictum == split.Length){
-				langDictum = 0;
+			if (langIndex == split.Length){
+				langIndex = 0;
 			}
-			User.languageFile = fileConf.Split("|"[0])[langDictum];
-			User.languageDir  = dirConf.Split( "|"[0])[langDictum];
+			User.languageFile = fileConf.Split("|"[0])[langIndex];
+			User.languageDir  = dirConf.Split( "|"[0])[langIndex];
 		}
 		
 
