@@ -69,66 +69,66 @@ namespace VelriNex
             int bossLevel;
             if (!int.TryParse(Server.GetBind("special_boss_level"), out bossLevel)) bossLevel = 15;
 
-            double num = 0;
-            long tmp = floor;
-            tmp /= (int)App.num["enemy_hp_interval"];
-            tmp += 1;
+            double hp = 0;
+            long level = floor;
+            level /= (int)App.num["enemy_hp_interval"];
+            level += 1;
 
             if (floor >= bossFloor)
             {
                 // ボス時の計算
-                tmp += bossLevel;
+                level += bossLevel;
             }
 
-            long tmp2 = (long)App.num["enemy_hp_border_floor"];
-            tmp2 /= (int)App.num["enemy_hp_interval"];
-            tmp2 += 1;
+            long borderLevel = (long)App.num["enemy_hp_border_floor"];
+            borderLevel /= (int)App.num["enemy_hp_interval"];
+            borderLevel += 1;
             if (floor <= App.num["enemy_hp_border_floor"])
             {
                 // 区間１の場合
-                num = App.num["enemy_hp_scale"]*Math.Pow(App.num["enemy_hp_growthA"], tmp) + App.num["enemy_hp_base"];
+                hp = App.num["enemy_hp_scale"]*Math.Pow(App.num["enemy_hp_growthA"], level) + App.num["enemy_hp_base"];
             }
             else
             {
                 // 区間２
-                num = App.num["enemy_hp_scale"] * Math.Pow(App.num["enemy_hp_growthB"], tmp2) * Math.Pow(App.num["enemy_hp_growthC"], tmp - tmp2);
+                hp = App.num["enemy_hp_scale"] * Math.Pow(App.num["enemy_hp_growthB"], borderLevel) * Math.Pow(App.num["enemy_hp_growthC"], level - borderLevel);
             }
             // ランダム値
-            num = num + (num * UnityEngine.Random.Range(App.num["enemy_hp_r_a"], App.num["enemy_hp_r_b"]));
+            hp = hp + (hp * UnityEngine.Random.Range(App.num["enemy_hp_r_a"], App.num["enemy_hp_r_b"]));
             if (floor % (int)App.num["enemy_hp_base_div"] == 0)
             {
                 // 10の倍数の場合
-                num = GetBossHP(floor, num);
+                hp = GetBossHP(floor, hp);
             }
-            return num;
+            return hp;
         }
         public static double GetEnemyGold(long floor)
         {
-            double num = 0;
-            long tmp = floor;
-            tmp /= (int)App.num["enemy_gold_interval"];
-            tmp += 1;
+            double gold = 0;
+            long level = floor;
+            level /= (int)App.num["enemy_gold_interval"];
+            level += 1;
 
-            long tmp2 = (long)App.num["enemy_gold_border_floor"];
-            tmp2 /= (int)App.num["enemy_gold_interval"];
-            tmp2 += 1;
+            long borderLevel = (long)App.num["enemy_gold_border_floor"];
+            borderLevel /= (int)App.num["enemy_gold_interval"];
+            borderLevel += 1;
 
             if (floor <= App.num["enemy_gold_border_floor"])
             {
                 // 区間１の場合
-                num = GetEnemyHP(floor) * (App.num["enemy_gold_base"] + App.num["enemy_gold_scale"] * tmp);
+                gold = GetEnemyHP(floor) * (App.num["enemy_gold_base"] + App.num["enemy_gold_scale"] * level);
             }
             else
             {
                 // 区間２
-                num = GetEnemyHP(floor) * (App.num["enemy_gold_base"] + App.num["enemy_gold_scale"] * tmp2);
+                gold = GetEnemyHP(floor) * (App.num["enemy_gold_base"] + App.num["enemy_gold_scale"] * borderLevel);
             }
             if (floor % (int)App.num["enemy_gold_base_div"] == 0)
             {
                 // 10の倍数の場合
-                num = GetBossGold(floor, num);
+                gold = GetBossGold(floor, gold);
             }
-            return num;
+            return gold;
         }
         public static double GetBossHP(long floor, double hp)
         {
