@@ -27,18 +27,18 @@ namespace VelriNex
 		public static void Load()
 		{
 			// Base64デコードした所から始める
-			string strs = Base64.ReadAllText(confPath);
+			string text = Base64.ReadAllText(confPath);
 			savedata = new Dictionary<string, string>();
-            string[] roworder = strs.Replace("\r", string.Empty).Split("\n"[0]);
-            foreach (string row in roworder)
+            string[] rows = text.Replace("\r", string.Empty).Split("\n"[0]);
+            foreach (string row in rows)
             {
-                string[] wordtable = row.Split(new string[] { "," }, 2, System.StringSplitOptions.None);
-                string key = wordtable[0];
+                string[] cells = row.Split(new string[] { "," }, 2, System.StringSplitOptions.None);
+                string key = cells[0];
                 if (key == string.Empty)
                 {
                     continue;
                 }
-                if (wordtable.Length < 2)
+                if (cells.Length < 2)
                 {
                     Debug.Log("Failed SetBind length:" + key);
                     continue;
@@ -48,7 +48,7 @@ namespace VelriNex
                     Debug.Log("Failed SetBind duplicate:" + key);
                     continue;
                 }
-				savedata.Add(key, wordtable[1]);
+				savedata.Add(key, cells[1]);
 			}
         }
         public static void Save(bool fromSaveDataCheck = false)
