@@ -195,11 +195,11 @@ namespace VelriNex
             }
             if (v[6] != "-")
             {
-                var ez = v[6].Split("|"[0]);
-                enemyIDs = new int[ez.Length];
-                for (int i = 0; i < ez.Length; i++)
+                var idTexts = v[6].Split("|"[0]);
+                enemyIDs = new int[idTexts.Length];
+                for (int i = 0; i < idTexts.Length; i++)
                 {
-                    int.TryParse(ez[i], out enemyIDs[i]);
+                    int.TryParse(idTexts[i], out enemyIDs[i]);
                 }
                 EnemyMAXHP = Calc.GetEnemyHP(App.floor);
                 enemyGold = Calc.GetEnemyGold(App.floor);
