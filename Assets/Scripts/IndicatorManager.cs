@@ -73,7 +73,7 @@ public class IndicatorManager : MonoBehaviour {
         {
             Debug.Log("list:" + (go == null ? null : go.name));
         }
-        requestList.RemoveAll(res => res == obj);
+        requestList.RemoveAll(go => go == obj);
         if(requestList.Count <= 0 && indicator.activeSelf)
         {
             indicator.SetActive(false);
