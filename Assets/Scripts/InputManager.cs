@@ -85,7 +85,7 @@ public class InputManager : MonoBehaviour {
 			return;
 		}
 		// チュートリアル中は、Shopを消さない
-		if (!App.isTutorial [0]) {
+		if (!App.isTutorial [(int)TUTORIAL_GROUP.FIRST]) {
 			if (obj.name == "CharaShopCanvas" || obj.name == "CharaPopup") {
 				return;
 			}
@@ -586,7 +586,7 @@ public class InputManager : MonoBehaviour {
 		
 		if (objname == "bt_buy") {
 
-			if (!App.isTutorial [0]) {
+			if (!App.isTutorial [(int)TUTORIAL_GROUP.FIRST]) {
 				// チュートリアル中で、ボタンタッチの進行値に達していない場合はreturn.
 				if (TutorialController.progress != 11 &&
 				    TutorialController.progress != 14 &&
@@ -644,12 +644,12 @@ public class InputManager : MonoBehaviour {
 							App.charaNum[(App.selectPopupCharaID + 1)] = 0;
 						}
 						if (App.charaNum[(App.selectPopupCharaID + 2)] <= (ConstValue.COST_NONE - 1)) {
-							App.charaNum[(App.selectPopupCharaID + 2)] = -1;
+							App.charaNum[(App.selectPopupCharaID + 2)] = ConstValue.COST_NONE;
 						}
 						
 					} 
 					// 完了後ポップアップ閉じる
-					if (!App.isTutorial [0]) {
+					if (!App.isTutorial [(int)TUTORIAL_GROUP.FIRST]) {
 						Destroy (App.nowPopupObj);
 					}
 					
@@ -1524,7 +1524,7 @@ public class InputManager : MonoBehaviour {
 		
 		if (objname == "bt_home") {
 
-			if (!App.isTutorial [0]) {
+			if (!App.isTutorial [(int)TUTORIAL_GROUP.FIRST]) {
 				// チュートリアル中で、ボタンタッチの進行値に達していない場合はreturn.
 				if (TutorialController.progress != 9) {
 					return;
@@ -1547,7 +1547,7 @@ public class InputManager : MonoBehaviour {
 
 		if (objname == "bt_shop") {
 
-			if (!App.isTutorial [0]) {
+			if (!App.isTutorial [(int)TUTORIAL_GROUP.FIRST]) {
 				// チュートリアル中は、Shopでない
 				return;
 			}
@@ -1562,7 +1562,7 @@ public class InputManager : MonoBehaviour {
 				GameObject ShopCanvas = Util.CreateWindow ("Prefab/Canvas/ShopCanvas_ON", "ShopCanvas", GameObject.Find("HomeScene").transform);
 				ShopCanvas.transform.position = new Vector3 (320, -480, -3);
 
-				if (!App.isTutorial [1]) {
+				if (!App.isTutorial [(int)TUTORIAL_GROUP.SHOP]) {
 					App.naviID = 2;
 				}
 			
@@ -1575,7 +1575,7 @@ public class InputManager : MonoBehaviour {
 		
 		if (objname == "bt_history") {
 
-			if (!App.isTutorial [0]) {
+			if (!App.isTutorial [(int)TUTORIAL_GROUP.FIRST]) {
 				// チュートリアル中は、Historyでない
 				return;
 			}
@@ -1589,7 +1589,7 @@ public class InputManager : MonoBehaviour {
 			History.transform.position = new Vector3 (320, -480, -3);
 
 
-			if (!App.isTutorial [2]) {
+			if (!App.isTutorial [(int)TUTORIAL_GROUP.HISTORY]) {
 				App.naviID = 3;
 			}
 
@@ -1597,7 +1597,7 @@ public class InputManager : MonoBehaviour {
 		
 		if (objname == "bt_share") {
 
-			if (!App.isTutorial [0]) {
+			if (!App.isTutorial [(int)TUTORIAL_GROUP.FIRST]) {
 				// チュートリアル中は、Shareでない
 				return;
 			}
@@ -1608,7 +1608,7 @@ public class InputManager : MonoBehaviour {
 
 			adCounterOnFooterButton++;
 
-			if (!App.isTutorial [3]) {
+			if (!App.isTutorial [(int)TUTORIAL_GROUP.SHARE]) {
 				App.naviID = 4;
 			}else {
 				CaptureScreenShotManager.instance.CaptureScreenShot ();
