@@ -522,7 +522,7 @@ public class InputManager : MonoBehaviour {
 		int attributeCode = 0;
 		int.TryParse (item[1], out attributeCode);
 		if (attributeCode == 4) {
-			GameObject ItemPopup = Util.CreatePopup("Prefab/Popup/BoostPopup", "ItemPopup");
+			Util.CreatePopup("Prefab/Popup/BoostPopup", "ItemPopup");
 
 		} else {
 			Util.CreatePopup("Prefab/Popup/ItemPopup", "ItemPopup");
