@@ -262,7 +262,7 @@ public class InputManager : MonoBehaviour {
 			
 			
 			
-			Vector3 wk = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+			Vector3 touchWorldPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 			GameObject AeffHit;
 			
 			// 透過エフェクトキャッシュの呼び出し.
@@ -270,7 +270,7 @@ public class InputManager : MonoBehaviour {
 			
 			if(AeffHit != null) {
 				
-				AeffHit.transform.position = new Vector3(wk.x, wk.y, -9f);
+				AeffHit.transform.position = new Vector3(touchWorldPos.x, touchWorldPos.y, -9f);
 				
 			}
 			
@@ -352,8 +352,8 @@ public class InputManager : MonoBehaviour {
 
 				if (hit) {
 					bool multiOk = false;
-					foreach(string obj in MultiTouchObj) {
-						if (hit.collider.gameObject.name == obj) {
+					foreach(string multiObj in MultiTouchObj) {
+						if (hit.collider.gameObject.name == multiObj) {
 							multiOk = true;
 							break;
 						}
@@ -413,8 +413,8 @@ public class InputManager : MonoBehaviour {
 				if (hitUp) {
 					// マルチタッチできないオブジェクト以外はとりあえず無視する
 					bool multiOk = false;
-					foreach(string obj in MultiTouchObj) {
-						if (hitUp.collider.gameObject.name == obj) {
+					foreach(string multiObj in MultiTouchObj) {
+						if (hitUp.collider.gameObject.name == multiObj) {
 							multiOk = true;
 							break;
 						}
