@@ -81,7 +81,7 @@ public class CharaShopController : MonoBehaviour , IRecieverMessage
             case "HP":
                 // During the first tutorial this button works only at step 16 and sends Check_16
                 // to the tutorial; any other step ignores the tap.
-                if( !VelriNex.App.isTutorial[0] )
+                if( !VelriNex.App.isTutorial[(int)VelriNex.TUTORIAL_GROUP.FIRST] )
                 {
                     if( TutorialController.progress != 16 ) { return; }
 
@@ -99,7 +99,7 @@ public class CharaShopController : MonoBehaviour , IRecieverMessage
 
             //クリック強化
             case "Tap":
-                if( !VelriNex.App.isTutorial[0] )
+                if( !VelriNex.App.isTutorial[(int)VelriNex.TUTORIAL_GROUP.FIRST] )
                 {
                     if( TutorialController.progress != 13 ){ return; }
 
@@ -115,7 +115,7 @@ public class CharaShopController : MonoBehaviour , IRecieverMessage
 
             //子分購入
             case "AutoProd":
-                if( !VelriNex.App.isTutorial[0] )
+                if( !VelriNex.App.isTutorial[(int)VelriNex.TUTORIAL_GROUP.FIRST] )
                 {
                     if (TutorialController.progress != 10 ) { return; }
 

@@ -41,7 +41,7 @@ public class EnemyController : MonoBehaviour
         {
             case "Tap":
                 // Before the tutorial is cleared, taps are ignored until progress passes 4.
-                if( tutorialView.progress <= 4 && !VelriNex.App.isTutorial[0] ) { return; }
+                if( tutorialView.progress <= 4 && !VelriNex.App.isTutorial[(int)VelriNex.TUTORIAL_GROUP.FIRST] ) { return; }
 
                 enemyView.ActionTap();
                 break;
@@ -71,9 +71,9 @@ public class EnemyController : MonoBehaviour
             case "SPAttack":
                 // Before the tutorial is cleared, the special attack is ignored until progress
                 // passes 20.
-                if( tutorialView.progress <= 20 && !VelriNex.App.isTutorial[0] ) { return; }
+                if( tutorialView.progress <= 20 && !VelriNex.App.isTutorial[(int)VelriNex.TUTORIAL_GROUP.FIRST] ) { return; }
 
-                if( VelriNex.App.isTutorial[0] )
+                if( VelriNex.App.isTutorial[(int)VelriNex.TUTORIAL_GROUP.FIRST] )
                 {
                     enemyView.ActionSPAttack();
 
@@ -95,7 +95,7 @@ public class EnemyController : MonoBehaviour
         //
         //チュートリアル未クリアの場合、別モード
         //
-        if( VelriNex.App.isTutorial[0] )
+        if( VelriNex.App.isTutorial[(int)VelriNex.TUTORIAL_GROUP.FIRST] )
         {
             status = EnemyController_STATUS.MAIN;
             oldStatus = EnemyController_STATUS.NONE;
@@ -147,7 +147,7 @@ public class EnemyController : MonoBehaviour
 
                 // Clearing the tutorial sends the enemy to NONE, which hands over to MAIN with a
                 // fresh InitMain.
-                if( VelriNex.App.isTutorial[0] )
+                if( VelriNex.App.isTutorial[(int)VelriNex.TUTORIAL_GROUP.FIRST] )
                 {
                     status = EnemyController_STATUS.NONE;
                 }

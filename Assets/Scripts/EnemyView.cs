@@ -547,7 +547,7 @@ public class EnemyView : MonoBehaviour {
 						
 						uiText_Player_HP.text = NumberUtility.FormatUnit(App.playerHP, 2) + "/" + NumberUtility.FormatUnit(App.charaSpeed[0], 2);
 						Sprite_Blood.color = new Color(1,0,0,(1 - uiImage_Player_HP.fillAmount) * 0.5f);
-						if (App.isTutorial[0])
+						if (App.isTutorial[(int)TUTORIAL_GROUP.FIRST])
 						{
 							if (App.playerHP == 0)
 							{

@@ -24,7 +24,7 @@ public class TutorialController : MonoBehaviour {
 				naviID = 0;
 				tutorialView.Hide();
 				UserDataManager.instance.Sav();
-			} else if (!App.isTutorial[0] && System.Array.IndexOf(MES_STEPS, progress) >= 0) {
+			} else if (!App.isTutorial[(int)TUTORIAL_GROUP.FIRST] && System.Array.IndexOf(MES_STEPS, progress) >= 0) {
 				progress++;
 			}
 		} else if (action == "Check_" + progress) {
@@ -39,7 +39,7 @@ public class TutorialController : MonoBehaviour {
 
 	void Update () {
 		tutorialView.progress = progress;
-		if (App.isTutorial[0]) {
+		if (App.isTutorial[(int)TUTORIAL_GROUP.FIRST]) {
 			// ナビ
 			if (App.naviID > 0 && naviID != App.naviID) {
 				naviID = App.naviID;
@@ -65,7 +65,7 @@ public class TutorialController : MonoBehaviour {
 			if (enemyView.isTutorialSPAttack) progress++;
 			break;
 		case END_STEP:
-			App.isTutorial[0] = true;
+			App.isTutorial[(int)TUTORIAL_GROUP.FIRST] = true;
 			tutorialView.Hide();
 			UserDataManager.instance.Sav();
 			break;
