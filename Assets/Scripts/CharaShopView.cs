@@ -60,7 +60,7 @@ public class CharaShopView : MonoBehaviour
                 item.color = Color.white;
                 itemBt.enabled = true;
 		    }
-		    else if (App.charaNum[n] == -1) { // 鍵がかかっている + そもそも持ってない
+		    else if (App.charaNum[n] == ConstValue.COST_NONE) { // 鍵がかかっている + そもそも持ってない
                 itemText.text = "";
                 item.sprite = Util.GetSprite(string.Format("icon/chara_icon{0:D2}" + evolv + ".png", n), Util.center);
                 item.color = new Color(0.5F, 0.5F, 0.5F, 0.5F);

@@ -116,7 +116,7 @@ public class ShopContents : MonoBehaviour {
 	        }
 		    if (button) button.interactable = false;
 		}
-		else if (itemNum[n] == -1) { // 鍵がかかっているとき
+		else if (itemNum[n] == ConstValue.COST_NONE) { // 鍵がかかっているとき
 		    image.sprite = Util.GetSprite(string.Format("icon/bt_frame.png"), Util.center);
 		    image.color = new Color(1f, 1f, 1f, 1f);
 		    if (icon) { 
