@@ -600,7 +600,7 @@ public class EnemyView : MonoBehaviour {
 				enemyStatusList[i].animOldStatus = enemyStatusList[i].animStatus;
 				if (enemyStatusList[i].animStatus == ANIM_STATUS.DESTROY)
 				{
-					enemyStatusList[i].animTimer = .1f;
+					enemyStatusList[i].animTimer = ENEMY_DESTROY_ANIM;
 					enemyStatusList[i].uiImg_HP.transform.parent.gameObject.SetActive(false);
 					enemyObjs[i].FindDeep("Tishibuki", true).SetActive(true);
 					enemyObjs[i].GetComponent<BoxCollider>().enabled = false;
