@@ -311,8 +311,7 @@ public class EnemyView : MonoBehaviour {
 		{
 			gobj.transform.localPosition = new Vector3(Random.Range(-0.1f, 0.1f), 0, -0.01f);
 			gobj.transform.localScale = new Vector3(0.002f,0.002f,0.002f);
-			var t = gobj.GetComponent<Text>();
-			t.text = string.Format(DAMAGE_TEXT, Mathf.Floor((float)App.charaSpeed[1]));
+			gobj.GetComponent<Text>().text = string.Format(DAMAGE_TEXT, Mathf.Floor((float)App.charaSpeed[1]));
 		}
 	}
 	public void ActionTargetChange()

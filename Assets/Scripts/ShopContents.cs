@@ -65,15 +65,11 @@ public class ShopContents : MonoBehaviour {
 	        Button ibt = item.GetComponent<Button>();
 	        if (App.boostTimer > 0) {
 	            ibt.interactable = false;
-	            GameObject g2 = item.FindDeep("item");
-	            Image iim2 = g2.GetComponent<Image>();
-	            iim2.color = new Color(1, 1, 1, 0.5f);
+	            item.FindDeep("item").GetComponent<Image>().color = new Color(1, 1, 1, 0.5f);
 	        }
 	        else {
 	            ibt.interactable = true;
-	            GameObject g2 = item.FindDeep("item");
-	            Image iim2 = g2.GetComponent<Image>();
-	            iim2.color = new Color(1, 1, 1, 1);
+	            item.FindDeep("item").GetComponent<Image>().color = new Color(1, 1, 1, 1);
 	        }
         }
     }
