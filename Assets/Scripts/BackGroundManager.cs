@@ -113,7 +113,7 @@ public class BackGroundManager : MonoBehaviour
         long.TryParse(ServerManager.instance.time, out now);
 
         Debug.Log("now:" + now + "\nold:" + VelriNex.App.oldResumeTimer + "\n");
-        Debug.Log("cooltimeが:" + VelriNex.App.spAttackTimer + "から" + (float)(VelriNex.App.spAttackTimer - Mathf.Abs(now - VelriNex.App.oldResumeTimer)));
+        Debug.Log("cooltimeが:" + VelriNex.App.spAttackTimer + "から" + (VelriNex.App.spAttackTimer - Mathf.Abs(now - VelriNex.App.oldResumeTimer)));
         // Elapsed time is taken as an absolute value, so a server time behind the stored time
         // still counts the cooldown down; the result is then floored at zero.
         VelriNex.App.spAttackTimer -= Mathf.Abs( now - VelriNex.App.oldResumeTimer);
