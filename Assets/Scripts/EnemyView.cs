@@ -69,7 +69,7 @@ public class EnemyView : MonoBehaviour {
 	public bool isFirstEnemyDestroy;
 	public Text uiText_TargetChange;
 	private int tapInterstitialCnt;
-	private int tap_interstitial_cnt;
+	private int tapInterstitialMax;
 	private bool isTargetChanging;
 	private bool isBossBattle;
 	private float moveTimer;
@@ -84,7 +84,7 @@ public class EnemyView : MonoBehaviour {
 		NORMA_TEXT = App.GetLang("norma_text");
 		BOSS_TEXT = App.GetLang("boss_norma_text");
 		DAMAGE_TEXT = App.GetLang("damage_num_text");
-		int.TryParse(Server.GetBind("tap_interstitial_cnt"), out tap_interstitial_cnt);
+		int.TryParse(Server.GetBind("tap_interstitial_cnt"), out tapInterstitialMax);
 		uiText_TargetChange.text = App.GetLang("bt_target_change_text");
 		isTargetChanging = false;
 		if (enemyDestroyNorma == 1)
@@ -296,7 +296,7 @@ public class EnemyView : MonoBehaviour {
 		}
 		
 		tapInterstitialCnt++;
-		if (tapInterstitialCnt >= tap_interstitial_cnt)
+		if (tapInterstitialCnt >= tapInterstitialMax)
 		{
 			tapInterstitialCnt = 0;
 			AdManager.ins.ShowInterstitial("tap_inter");
