@@ -92,9 +92,9 @@ public class BackGroundManager : MonoBehaviour
 
             // The offline calculation runs only when the server time request reports success; a
             // failed request skips it entirely.
-            StartCoroutine( ServerManager.instance.GetNowTime( ( res2 ) =>
+            StartCoroutine( ServerManager.instance.GetNowTime( ( res ) =>
                 {
-                    if( res2 )
+                    if( res )
                     {
                         OnBackGroundCalc();
                     }
@@ -133,18 +133,18 @@ public class BackGroundManager : MonoBehaviour
         }
 
         //経過時間から獲得金貨を計算する
-        long remainder = (long)Mathf.Abs((float)(now - VelriNex.App.oldResumeTimer)) / interval - 1;
+        long extraIntervals = (long)Mathf.Abs((float)(now - VelriNex.App.oldResumeTimer)) / interval - 1;
         // Example: 7200 elapsed with an interval of 3600 gives 2 - 1 = 1, so the payout is enemy
         // gold times 2; the clamp guarantees at least one payout.
-        if( remainder < 0 ) { remainder = 0; }
-        var calcGold = VelriNex.Calc.GetEnemyGold(VelriNex.App.floor) * ( remainder + 1 );
+        if( extraIntervals < 0 ) { extraIntervals = 0; }
+        var calcGold = VelriNex.Calc.GetEnemyGold(VelriNex.App.floor) * ( extraIntervals + 1 );
         if( calcGold > 0 )
         {
             VelriNex.App.AddProd( calcGold );
 
             // The dialog only informs; its callback does nothing.
             DialogManager.instance.SetLabel("YES", "NO", "CLOSE");
-            DialogManager.instance.ShowSubmitDialog(string.Format(VelriNex.App.GetLang("get_prod_mes"), NumberUtility.FormatUnit(calcGold, 2, false)), (res2) =>
+            DialogManager.instance.ShowSubmitDialog(string.Format(VelriNex.App.GetLang("get_prod_mes"), NumberUtility.FormatUnit(calcGold, 2, false)), (res) =>
             {
             });
         }
