@@ -30,17 +30,17 @@ public class FightBoss : MonoBehaviour {
         }
 
         //ダメージ表示オブジェクトがあったら削除
-        GameObject[] dds2 = GameObject.FindGameObjectsWithTag("DamageDispNum");
+        GameObject[] damageDisps = GameObject.FindGameObjectsWithTag("DamageDispNum");
 
-        foreach (GameObject objects in dds2) {
-    	   Destroy( objects );
+        foreach (GameObject obj in damageDisps) {
+    	   Destroy( obj );
         }
 
         //ティシブキを削除
-        GameObject[] dds3 = GameObject.FindGameObjectsWithTag("Tishibuki");
+        GameObject[] tishibukis = GameObject.FindGameObjectsWithTag("Tishibuki");
 
-        foreach (GameObject objects in dds3) {
-           Destroy( objects );
+        foreach (GameObject obj in tishibukis) {
+           Destroy( obj );
         }
 
         App.isStageStartAnim = true;
