@@ -5,7 +5,7 @@ using VelriNex;
 public class TitleScreen : MonoBehaviour
 {
     SpriteRenderer sr;
-    float a;
+    float alpha;
     bool isDisappear;
     float timer;
 
@@ -15,9 +15,9 @@ public class TitleScreen : MonoBehaviour
         DontDestroyOnLoad(this.gameObject);
 
         isDisappear = false;
-        a = 1.0f;
+        alpha = 1.0f;
         sr = GetComponent<SpriteRenderer>();
-        sr.color = new Color(1f, 1f, 1f, a);
+        sr.color = new Color(1f, 1f, 1f, alpha);
  	}
 	
 	// Update is called once per frame
@@ -35,6 +35,6 @@ public class TitleScreen : MonoBehaviour
         {
             Destroy(this.gameObject);
         }
-        sr.color = new Color(1f, 1f, 1f, (a - timer / 3.0f) / 1.0f);
+        sr.color = new Color(1f, 1f, 1f, (alpha - timer / 3.0f) / 1.0f);
 	}
 }
