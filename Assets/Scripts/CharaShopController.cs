@@ -56,7 +56,7 @@ public class CharaShopController : MonoBehaviour , IRecieverMessage
     }
 
 
-    public void OnRecieve( string a , GameObject obj , string b )
+    public void OnRecieve( string callFuncName , GameObject obj , string param )
     {
         // The name is split on underscores: the first part is a fallback mode, a second part
         // overrides it, and a third is the category, so "Btn_AutoProd_3" gives mode AutoProd and
