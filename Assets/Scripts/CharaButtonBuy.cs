@@ -22,7 +22,7 @@ public class CharaButtonBuy : MonoBehaviour {
     }
 
 	void UpdateBuyButton() {
-		if ( VelriNex.App.charaNum[VelriNex.App.selectPopupCharaID] == -1 ) {
+		if ( VelriNex.App.charaNum[VelriNex.App.selectPopupCharaID] == ConstValue.COST_NONE ) {
 			sr.sprite = Resources.Load<Sprite>("Image/UI/bt_buy");
 			sr.color = new Color( 0f,0f,0f,0f );
 			bc.enabled = false;

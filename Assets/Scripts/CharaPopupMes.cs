@@ -35,7 +35,7 @@ public class CharaPopupMes : MonoBehaviour {
 			string[] title = VelriNex.App.chara[VelriNex.App.selectPopupCharaID][7].Split("|"[0]);
 			sb.AppendLine( title[evo] );
 
-			if (VelriNex.App.charaNum[VelriNex.App.selectPopupCharaID] == -1) {
+			if (VelriNex.App.charaNum[VelriNex.App.selectPopupCharaID] == ConstValue.COST_NONE) {
 				nowEvo = VelriNex.App.JudgeCharaEvo( VelriNex.App.selectPopupCharaID-1 );
 
 				switch (nowEvo) {

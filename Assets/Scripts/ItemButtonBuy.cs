@@ -31,7 +31,7 @@ public class ItemButtonBuy : MonoBehaviour
         if (itemMaxLimit == -1) itemMaxLimit = int.MaxValue;
         Debug.Log(itemMaxLimit);
 
-        if (App.itemNum[App.selectPopupItemID] == -1 || App.itemNum[App.selectPopupItemID] >= itemMaxLimit)
+        if (App.itemNum[App.selectPopupItemID] == ConstValue.COST_NONE || App.itemNum[App.selectPopupItemID] >= itemMaxLimit)
         {
             sr.sprite = Resources.Load<Sprite>("Image/UI/bt_buy");
             sr.color = new Color(0f, 0f, 0f, 0f);

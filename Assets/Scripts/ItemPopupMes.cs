@@ -19,7 +19,7 @@ public class ItemPopupMes : MonoBehaviour
         StringBuilder builder = new StringBuilder();
         builder.AppendLine(App.Rep(App.item[App.selectPopupItemID][6]));
 
-        if (App.itemNum[App.selectPopupItemID] == -1)
+        if (App.itemNum[App.selectPopupItemID] == ConstValue.COST_NONE)
         {
             builder.AppendLine(App.Rep(App.item[App.selectPopupItemID][8]));
         }
