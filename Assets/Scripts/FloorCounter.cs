@@ -49,11 +49,11 @@ public class FloorCounter : MonoBehaviour
     {
         Init();
 
-        long fs = (floor / 100) % 10;
-        long sc = ((floor - (fs * 100)) / 10) % 10;
-        long th = floor % 10;
-        sr["100"].sprite = sprite[fs];
-        sr["10"].sprite = sprite[sc];
-        sr["1"].sprite = sprite[th];
+        long hundreds = (floor / 100) % 10;
+        long tens = ((floor - (hundreds * 100)) / 10) % 10;
+        long ones = floor % 10;
+        sr["100"].sprite = sprite[hundreds];
+        sr["10"].sprite = sprite[tens];
+        sr["1"].sprite = sprite[ones];
     }
 }
