@@ -9,8 +9,7 @@ public class ButtonSpeedUp : MonoBehaviour {
 
     void Start () {
 		uibutton = GetComponent<Button>();
-		GameObject obj = GetComponent<Transform>().FindDeep( "Text" );
-		uitext = obj.GetComponent<Text>();
+		uitext = GetComponent<Transform>().FindDeep( "Text" ).GetComponent<Text>();
 		uitext.text = "SpeedUp!";
 		isSpeedUp = false;
     }
