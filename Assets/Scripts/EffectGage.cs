@@ -5,9 +5,9 @@ using VelriNex;
 public class EffectGage : MonoBehaviour
 {
     int id = 1;
-    private Image sr;
+    private Image image;
     private Image effect;
-    private Button bc;
+    private Button button;
     private SpriteRenderer chlidSR;
     private bool isTouchAble;
 
@@ -17,9 +17,9 @@ public class EffectGage : MonoBehaviour
 	// Use this for initialization
     void Start()
     {
-        sr = GetComponent<Image>();
+        image = GetComponent<Image>();
         chlidSR = transform.GetComponentInChildren<SpriteRenderer>();
-        bc = GetComponent<Button>();
+        button = GetComponent<Button>();
         effect = GetComponent<Image>();
         id = App.spAttackID;
         flashTimer = 0.0f;
@@ -41,12 +41,12 @@ public class EffectGage : MonoBehaviour
         if (App.spAttackTimer <= 0.0f)
         {
             isTouchAble = true;
-            bc.interactable = true;
+            button.interactable = true;
         }
         else
         {
             isTouchAble = false;
-            bc.interactable = false;
+            button.interactable = false;
             chlidSR.color = new Color(1.0f, 1.0f, 1.0f, 0.0f);
         }
 
@@ -69,12 +69,12 @@ public class EffectGage : MonoBehaviour
             switch (flashAnimCnt)
             {
                 case 0:
-                    sr.color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
+                    image.color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
                     chlidSR.color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
                     flashAnimCnt++;
                     break;
                 case 1:
-                    sr.color = new Color(1.0f, 1.0f, 1.0f, 0.2f);
+                    image.color = new Color(1.0f, 1.0f, 1.0f, 0.2f);
                     chlidSR.color = new Color(1.0f, 1.0f, 1.0f, 0.2f);
                     flashAnimCnt++;
                     break;
@@ -90,7 +90,7 @@ public class EffectGage : MonoBehaviour
     void UpdateEffectGageSprite()
     {
         Sprite newImage = Resources.Load<Sprite>(string.Format("Image/UI/bt_effect{0:D2}", id));
-        sr.sprite = newImage;
+        image.sprite = newImage;
         chlidSR.sprite = newImage;
     }
 }
