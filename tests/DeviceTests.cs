@@ -39,7 +39,7 @@ public class DeviceTests
 		File.Delete(touch);
 		TestGame.Tap("HomeScene/TouchProd");
 		Assert.True(s[2].isPlaying && s[2].clip == s[1].clip);
-		App.isTutorial[0] = true;
+		App.isTutorial[(int)TUTORIAL_GROUP.FIRST] = true;
 		TestGame.Tap("Footer/bt_history");
 		Host.Slide("HistoryCanvas/DebugTool/BGM", 0.25f);
 		Host.Slide("HistoryCanvas/DebugTool/SE", 0.5f);
@@ -64,7 +64,7 @@ public class DeviceTests
 		Assert.Equal(1f, r.width);
 		Transform cam = Camera.main.transform;
 		Assert.Equal(new Vector3(320, -480, -15), cam.position);
-		App.isTutorial[0] = true;
+		App.isTutorial[(int)TUTORIAL_GROUP.FIRST] = true;
 		App.cntLookedStory[1] = 1;
 		TestGame.Tap("Footer/bt_history");
 		TestGame.Tap("HistoryCanvas/StoryContents/bt_story_1");

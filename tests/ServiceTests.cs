@@ -29,7 +29,7 @@ public class ServiceTests
 	static void Shop(string button)
 	{
 		NewGame();
-		App.isTutorial[0] = true;
+		App.isTutorial[(int)TUTORIAL_GROUP.FIRST] = true;
 		TestGame.Tap("Footer/bt_shop");
 		TestGame.Tap("ShopCanvas/ShopContents/" + button);
 	}

@@ -65,7 +65,7 @@ public class TutorialTests
 		Mes(1);
 		Assert.Equal("必殺技ボタンを押そう！", Said());
 		Host.Hold(TestGame.Find("SPAttack"), 0.3f);
-		Assert.True(Host.RunUntil(() => App.isTutorial[0], 3));
+		Assert.True(Host.RunUntil(() => App.isTutorial[(int)TUTORIAL_GROUP.FIRST], 3));
 		Assert.False(TestGame.Find("TutorialController/Mes").activeSelf);
 		// the tutorial's kills clear the floor, one win
 		Assert.True(Host.RunUntil(() => Host.Find("NextStagePopup") != null, 3));
@@ -79,7 +79,7 @@ public class TutorialTests
 		Assert.NotNull(Host.Find("ShopCanvas"));
 		Assert.Equal("ショップでは道具を買えるよ。", Said());
 		Mes(1);
-		Assert.True(App.isTutorial[1]);
+		Assert.True(App.isTutorial[(int)TUTORIAL_GROUP.SHOP]);
 		Assert.False(TestGame.Find("TutorialController/Mes").activeSelf);
 		TestGame.Tap("ShopCanvas/bt_close");
 		TestGame.Tap("Footer/bt_history");
@@ -89,11 +89,11 @@ public class TutorialTests
 		TestGame.Tap("Footer/bt_share");
 		Assert.Equal("シェアで画面を友達に送ろう。", Said());
 		Mes(1);
-		Assert.True(App.isTutorial[2] && App.isTutorial[3]);
+		Assert.True(App.isTutorial[(int)TUTORIAL_GROUP.HISTORY] && App.isTutorial[(int)TUTORIAL_GROUP.SHARE]);
 		// a restart keeps it done
 		TestGame.Fresh();
 		TestGame.ToMain(data);
-		Assert.True(App.isTutorial[0] && App.isTutorial[3]);
+		Assert.True(App.isTutorial[(int)TUTORIAL_GROUP.FIRST] && App.isTutorial[(int)TUTORIAL_GROUP.SHARE]);
 		Assert.False(TestGame.Find("TutorialController/Mes").activeSelf);
 	}
 
