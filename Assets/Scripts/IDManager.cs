@@ -100,7 +100,7 @@ public class IDManager : MonoBehaviour
         this.gameObject.name = this.GetType().ToString();
         baseIDType = ID_TYPE.DEVICE_ID;
         baseMediaID = SystemInfo.deviceUniqueIdentifier;
-        basePass = ServerManager.EncryptRJ256(ServerManager.sKy, ServerManager.sIV, baseMediaID);
+        basePass = ServerManager.EncryptRJ256(ServerManager.sKey, ServerManager.sIV, baseMediaID);
 
         LOGIN_API_URL = string.Format(LOGIN_API_URL, VelriNex.Server.APP_ROOT);
         MIGRATION_API_URL = string.Format(MIGRATION_API_URL, VelriNex.Server.APP_ROOT);

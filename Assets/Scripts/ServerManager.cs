@@ -22,7 +22,7 @@ public class ServerManager : MonoBehaviour
 		public int m_deltaChip;
 	}
 
-	public static string sKy = "REPLACE_WITH_32_CHAR_KEY_0000000";
+	public static string sKey = "REPLACE_WITH_32_CHAR_KEY_0000000";
 	public static string sIV = "REPLACE_WITH_32_CHAR_IV_00000000";
 
 	public static ServerManager instance;
@@ -87,7 +87,7 @@ public class ServerManager : MonoBehaviour
 
 			//シリアルキーの取得
 			uid =  SystemInfo.deviceUniqueIdentifier;
-			pass = ServerManager.EncryptRJ256(ServerManager.sKy, ServerManager.sIV, uid);
+			pass = ServerManager.EncryptRJ256(ServerManager.sKey, ServerManager.sIV, uid);
 			device = SystemInfo.operatingSystem;
 		
 		
@@ -633,7 +633,7 @@ public class ServerManager : MonoBehaviour
 		form.AddField("uid", uid);
 		form.AddField("pass", pass);
 		form.AddField("time", time);
-		form.AddField("key", ServerManager.EncryptRJ256(ServerManager.sKy, ServerManager.sIV, uid + pass + time + "YOUR_SALT"));
+		form.AddField("key", ServerManager.EncryptRJ256(ServerManager.sKey, ServerManager.sIV, uid + pass + time + "YOUR_SALT"));
 		form.AddField("device", device);
 		form.AddField("ac", cq.m_actionType);
 		form.AddField("dc", cq.m_deltaChip);
